@@ -30,7 +30,7 @@ namespace DalbeMex.application {
             if (mutex != null) {
                 if (mutexCreated) {
                     Monitor.Enter(mutex);
-                    mutex.ReleaseMutex();
+                    try { mutex.ReleaseMutex(); } catch (ApplicationException) { }
                     Monitor.Exit(mutex);
                 }
                 mutex.Close();

@@ -160,8 +160,8 @@ namespace DalbeMex.file
 
         public void load(string filename)
         {
-            // Reads using the system's default ANSI code page.
-            string[] lines = File.ReadAllLines(filename, Encoding.Default);
+            // Reads UTF-8, the encoding that save writes.
+            string[] lines = File.ReadAllLines(filename, Encoding.UTF8);
             loadFromLines(lines);
         }
 

@@ -2,7 +2,7 @@
  * Loads an Intel HEX text file into one contiguous byte buffer and writes such a buffer back out
  * as data records. read checks each record's checksum and follows extended segment and linear
  * address records to compute absolute addresses. It fills gaps between data records with 0xFF, so
- * buffer index zero is the first data address, StartAddress. write emits 16-byte data records from
+ * buffer index zero is the first data address, StartAddress. write emits 16-byte data records (and 04 records for the upper address bits) from
  * StartAddress followed by an end-of-file record; both directions share the checksum routine, and
  * getBuffer and setBuffer expose the bytes.
  */
@@ -162,8 +162,11 @@ namespace DalbeMex.file
 
             int datatype = 0; //Data Record
             int totalbytes = hexData.Count;
+            long upperAddress = -1;
             // Each record carries at most 16 bytes, and the last takes whatever remains. Example:
             // 20 bytes at 0x0100 give a 16-byte record at 0100 and a 4-byte record at 0110.
+            // Records end at 64 KB boundaries, and a 04 record sets the upper 16 address bits
+            // whenever they change.
             while (totalbytes > 0)
             {
                 bytesperline = totalbytes;
@@ -172,9 +175,17 @@ namespace DalbeMex.file
                 {
                     bytesperline = MAX_BYTES_PER_LINE;
                 }
+                bytesperline = (int)Math.Min(bytesperline, 0x10000 - (address & 0xFFFF));
+
+                if ((address >> 16) != upperAddress)
+                {
+                    upperAddress = address >> 16;
+                    string linearline = ":02000004" + upperAddress.ToString("X04");
+                    data.Add(linearline + this.calculateLineCRC(linearline + "00").ToString("X02"));
+                }
 
                 //line start
-                string dataline = ":" + bytesperline.ToString("X02") + address.ToString("X04") + datatype.ToString("X02");
+                string dataline = ":" + bytesperline.ToString("X02") + (address & 0xFFFF).ToString("X04") + datatype.ToString("X02");
 
                 //line data
                 for (int i = 0; i < bytesperline; i++)
@@ -255,7 +266,7 @@ namespace DalbeMex.file
         {
             long start = startAddress - StartAddress;
             long end = endAddress - StartAddress;
-            if ((startAddress < StartAddress) || (end >= (StartAddress + hexData.Count)))
+            if ((start < 0) || (end > hexData.Count))
             {
                 throw new Exception("out of range");
             }
