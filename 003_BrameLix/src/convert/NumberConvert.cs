@@ -30,30 +30,30 @@ namespace BrameLix.convert
         public static string getString(byte[] buffer, int position, int size)
         {
             byte[] dbuffer = getBuffer(buffer, position, size);
-            int dlength = 0;
+            int dlength = size;
             for (int i = 0; i < size; i++)
             {
-                dlength = i;
                 if (dbuffer[i] == 0)
+                {
+                    dlength = i;
                     break;
+                }
             }
-            if (dlength == 0)
-                return "";
             return StringEncoding.GetString(dbuffer, 0, dlength);
         }
 
         public static string getStringUTF8(byte[] buffer, int position, int size)
         {
             byte[] dbuffer = getBuffer(buffer, position, size);
-            int dlength = 0;
+            int dlength = size;
             for (int i = 0; i < size; i++)
             {
-                dlength = i;
                 if (dbuffer[i] == 0)
+                {
+                    dlength = i;
                     break;
+                }
             }
-            if (dlength == 0)
-                return "";
             return Encoding.UTF8.GetString(dbuffer, 0, dlength);
         }
 
@@ -61,16 +61,12 @@ namespace BrameLix.convert
         {
             string ret = "";
             byte[] dbuffer = getBuffer(buffer, position, size);
-            int dlength = 0;
             for (int i = 0; i < size; i++)
             {
-                dlength = i;
                 if (dbuffer[i] == 0)
                     break;
                 ret += Encoding.ASCII.GetString(dbuffer, i, 1);
             }
-            if (dlength == 0)
-                return "";
             return ret;
         }
 
@@ -174,7 +170,7 @@ namespace BrameLix.convert
 
         public static long getUInt32(byte[] buffer, int position)
         {
-            return Convert.ToUInt32(buffer[position + 3].ToString("X2") + buffer[position + 2].ToString("X2") + buffer[position + 1].ToString("X2") + buffer[position].ToString("X2"), 16);
+            return Convert.ToUInt32(toHex(buffer, position, 4), 16);
         }
 
         public static long[] getUInt32Array(byte[] buffer, int position, int count)
@@ -189,7 +185,7 @@ namespace BrameLix.convert
 
         public static long getInt32(byte[] buffer, int position)
         {
-            return Convert.ToInt32(buffer[position + 3].ToString("X2") + buffer[position + 2].ToString("X2") + buffer[position + 1].ToString("X2") + buffer[position].ToString("X2"), 16);
+            return Convert.ToInt32(toHex(buffer, position, 4), 16);
         }
 
         public static long[] getInt32Array(byte[] buffer, int position, int count)
@@ -204,7 +200,7 @@ namespace BrameLix.convert
 
         public static ulong getUInt64(byte[] buffer, int position)
         {
-            return Convert.ToUInt64(buffer[position + 7].ToString("X2") + buffer[position + 6].ToString("X2") + buffer[position + 5].ToString("X2") + buffer[position + 4].ToString("X2") + buffer[position + 3].ToString("X2") + buffer[position + 2].ToString("X2") + buffer[position + 1].ToString("X2") + buffer[position].ToString("X2"), 16);
+            return Convert.ToUInt64(toHex(buffer, position, 8), 16);
         }
 
         public static ulong[] getUInt64Array(byte[] buffer, int position, int count)
@@ -219,7 +215,21 @@ namespace BrameLix.convert
 
         public static long getInt64(byte[] buffer, int position)
         {
-            return Convert.ToInt64(buffer[position + 7].ToString("X2") + buffer[position + 6].ToString("X2") + buffer[position + 5].ToString("X2") + buffer[position + 4].ToString("X2") + buffer[position + 3].ToString("X2") + buffer[position + 2].ToString("X2") + buffer[position + 1].ToString("X2") + buffer[position].ToString("X2"), 16);
+            return Convert.ToInt64(toHex(buffer, position, 8), 16);
+        }
+
+        /// <summary>
+        /// The size bytes at position as hex digits, most significant first in the byte order
+        /// that LittleEndian sets.
+        /// </summary>
+        private static string toHex(byte[] buffer, int position, int size)
+        {
+            string hex = "";
+            for (int i = 0; i < size; i++)
+            {
+                hex += buffer[position + (LittleEndian ? size - 1 - i : i)].ToString("X2");
+            }
+            return hex;
         }
 
         public static long[] getInt64Array(byte[] buffer, int position, int count)
@@ -236,7 +246,7 @@ namespace BrameLix.convert
         #region SETTER
         public static byte[] toBufferBool(bool value)
         {
-            return toBufferUInt8(!value ? 1 : 0);
+            return toBufferUInt8(value ? 1 : 0);
         }
 
         public static byte[] toBufferUInt8(int value)
@@ -337,6 +347,7 @@ namespace BrameLix.convert
             buffer[1] = ((byte)((temp & 0xFF00) >> 8));
             buffer[2] = ((byte)((temp & 0xFF0000) >> 16));
             buffer[3] = ((byte)((temp & 0xFF000000) >> 24));
+            if (!LittleEndian) Array.Reverse(buffer);
             return buffer;
         }
 
@@ -358,6 +369,7 @@ namespace BrameLix.convert
             buffer[1] = ((byte)((temp & 0xFF00) >> 8));
             buffer[2] = ((byte)((temp & 0xFF0000) >> 16));
             buffer[3] = ((byte)((temp & 0xFF000000) >> 24));
+            if (!LittleEndian) Array.Reverse(buffer);
             return buffer;
         }
 
@@ -383,6 +395,7 @@ namespace BrameLix.convert
             buffer[5] = ((byte)((temp & 0xFF0000000000) >> 40));
             buffer[6] = ((byte)((temp & 0xFF000000000000) >> 48));
             buffer[7] = ((byte)((temp & 0xFF00000000000000) >> 56));
+            if (!LittleEndian) Array.Reverse(buffer);
             return buffer;
         }
 
@@ -408,6 +421,7 @@ namespace BrameLix.convert
             buffer[5] = ((byte)((temp & 0xFF0000000000) >> 40));
             buffer[6] = ((byte)((temp & 0xFF000000000000) >> 48));
             buffer[7] = ((byte)((temp >> 56) & 0xFF));
+            if (!LittleEndian) Array.Reverse(buffer);
             return buffer;
         }
 
@@ -603,9 +617,9 @@ namespace BrameLix.convert
             if (variabletype == "int32")
                 ret = -2147483648;
             if (variabletype == "float32")
-                ret = (long)Math.Ceiling(float.MinValue);
+                ret = long.MinValue;
             if (variabletype == "float64")
-                ret = (long)Math.Ceiling(double.MinValue);
+                ret = long.MinValue;
             return ret;
         }
 
@@ -625,9 +639,9 @@ namespace BrameLix.convert
             if (variabletype == "int32")
                 ret = 2147483647;
             if (variabletype == "float32")
-                ret = (long)Math.Floor(float.MaxValue);
+                ret = long.MaxValue;
             if (variabletype == "float64")
-                ret = (long)Math.Floor(double.MaxValue);
+                ret = long.MaxValue;
             return ret;
         }
 

@@ -151,8 +151,9 @@ namespace BrameLix.messagefactory
         }
         public override bool isChanged()
         {
-            // Compares array references, not contents.
-            return this.Value != this.OrginalValue;
+            // Compares contents, since rollback copies the original through the Value setter.
+            if (this.Value == null || this.OrginalValue == null) return this.Value != this.OrginalValue;
+            return !this.Value.SequenceEqual(this.OrginalValue);
         }
     }
 }

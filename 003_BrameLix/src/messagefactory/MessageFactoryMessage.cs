@@ -14,7 +14,6 @@ using System.Text;
 using System.IO;
 using BrameLix.convert;
 using System.IO.Compression;
-using System.Management.Instrumentation;
 using System.Linq;
 using BrameLix.data;
 using BrameLix.reflection;
@@ -116,11 +115,11 @@ namespace BrameLix.messagefactory
 
         }
         /// <summary>
-        /// Sums the field sizes in a long and narrows to int only at the end.
+        /// Sums the version bytes and the field sizes in a long and narrows to int only at the end.
         /// </summary>
         public int getSize()
         {
-            long retval = 0;
+            long retval = Version != null ? 2 : 0;
             for (int i = 0; i < Fields.Count; i++)
             {
                 var f = Fields[i];
@@ -332,7 +331,7 @@ namespace BrameLix.messagefactory
             MessageFactoryBufferField bof = getField(attribute) as MessageFactoryBufferField;
             if (bof != null)
             {
-                if (!bof.getValue().SequenceEqual(value))
+                if (bof.getValue() == null || !bof.getValue().SequenceEqual(value))
                 {
                     bof.setValue(value);
                     fireChange(attribute, value);
@@ -453,8 +452,8 @@ namespace BrameLix.messagefactory
 
 
         /// <summary>
-        /// Built once, on first access, from the fields present at that moment, then reused on
-        /// every later call.
+        /// Built on first access from the fields present at that moment, then reused until a
+        /// setDefaultValues with a dictionary changes the defaults.
         /// </summary>
         Dictionary<string, DataInfoAttribute> attributes = null;
         public Dictionary<string, DataInfoAttribute> Attributes
@@ -658,6 +657,12 @@ namespace BrameLix.messagefactory
                     }
                 }
                 
+            }
+            // The attribute infos hold copies of the defaults, so they are built anew.
+            attributes = null;
+            if (!DefaultNames.Contains(defaultName ?? "default"))
+            {
+                DefaultNames.Add(defaultName ?? "default");
             }
         }
 

@@ -121,6 +121,14 @@ namespace BrameLix.messagefactory
             {
                 Value = NumberConvert.getInt32(buffer, position);
             }
+            if (Type == "uint64")
+            {
+                Value = (long)NumberConvert.getUInt64(buffer, position);
+            }
+            if (Type == "int64")
+            {
+                Value = NumberConvert.getInt64(buffer, position);
+            }
             position += getSize();
             return position;
         }
@@ -156,6 +164,14 @@ namespace BrameLix.messagefactory
             if (Type == "int32")
             {
                 list.AddRange(NumberConvert.toBufferInt32((long)(int)Value));
+            }
+            if (Type == "uint64")
+            {
+                list.AddRange(NumberConvert.toBufferUInt64((ulong)Value));
+            }
+            if (Type == "int64")
+            {
+                list.AddRange(NumberConvert.toBufferInt64(Value));
             }
             retval = list.ToArray();
             return retval;

@@ -1176,7 +1176,8 @@ namespace BrameLix.reflection
 
         /// <summary>
         /// Writes a Boolean member or a bool[] slot found by search. A member of another type is
-        /// left untouched with ResultType NOT_FOUND, and exceptions give ERROR_SET_VALUE.
+        /// left untouched with ResultType NOT_FOUND, a path search cannot resolve gives ERROR_NOT_FOUND,
+        /// and exceptions give ERROR_SET_VALUE.
         /// </summary>
         public static ReflectionResult setAttribute(object obj, string attribute, bool value)
         {
@@ -1210,6 +1211,10 @@ namespace BrameLix.reflection
                         ((bool[])search.Instance)[search.ArrayIndex] = value;
                         result.ResultType = ReflectionType.ARRAY;
                     }
+                }
+                else
+                {
+                    result.ResultCode = ReflectionResultCode.ERROR_NOT_FOUND;
                 }
             }
             catch

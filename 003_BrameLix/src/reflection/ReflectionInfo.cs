@@ -30,8 +30,8 @@ namespace BrameLix.reflection
             // without calling setAttribute.
             if (res1.Value == value) return true;
             var res2 = ReflectionHelper.setAttribute(this.Data, attribute, value);
-            // True only when the helper reports the SUCCESS result code.
-            return res2.Success;
+            // True only when the helper reports OK with a member of the right type written.
+            return fireChange(res2, attribute, MessageDataChangedType.LONG, value);
         }
 
         public long? getAttributeLong(string attribute)
@@ -45,7 +45,7 @@ namespace BrameLix.reflection
             if (res1 == null) return false;
             if (res1.Value == value) return true;
             var res2 = ReflectionHelper.setAttribute(this.Data, attribute, value);
-            return res2.Success;
+            return fireChange(res2, attribute, MessageDataChangedType.BOOL, value);
         }
 
         public bool? getAttributeBool(string attribute)
@@ -60,7 +60,7 @@ namespace BrameLix.reflection
             // Strings compare by content with ==, so an equal string skips the write.
             if (res1 == value) return true;
             var res2 = ReflectionHelper.setAttribute(this.Data, attribute, value);
-            return res2.Success;
+            return fireChange(res2, attribute, MessageDataChangedType.STRING, value);
         }
 
         public string getAttributeString(string attribute)
@@ -68,7 +68,48 @@ namespace BrameLix.reflection
             return ReflectionHelper.getAttributeString(this.Data, attribute);
         }
 
-        public Dictionary<string, object> AttributeValues { get => new Dictionary<string, object>(); set { } }
+        /// <summary>
+        /// Raises DataChanged for a write that succeeded and returns whether it did.
+        /// </summary>
+        private bool fireChange(ReflectionResult result, string attribute, MessageDataChangedType type, object value)
+        {
+            if (result.Success && DataChanged != null)
+            {
+                var ea = new DataChangedEventArgs();
+                ea.ChangedKey = attribute;
+                ea.ChangedType = type;
+                ea.ChangedValue = value;
+                if (type == MessageDataChangedType.LONG) ea.ChangedValueLong = (long)value;
+                if (type == MessageDataChangedType.BOOL) ea.ChangedValueBool = (bool)value;
+                if (type == MessageDataChangedType.STRING) ea.ChangedValueString = (string)value;
+                DataChanged(this, ea);
+            }
+            return result.Success;
+        }
+
+        /// <summary>
+        /// The getter reads the object's values keyed by their dotted names. The setter writes each
+        /// entry through the typed setAttribute, which raises DataChanged for each real change;
+        /// DataEvent DATA_SET follows the bulk write. A value of another type or an unknown name
+        /// throws.
+        /// </summary>
+        public Dictionary<string, object> AttributeValues
+        {
+            get => ReflectionHelper.analyse(Data);
+            set
+            {
+                foreach (var item in value)
+                {
+                    bool ok;
+                    if (item.Value is bool) ok = setAttribute(item.Key, (bool)item.Value);
+                    else if (item.Value is string || item.Value == null) ok = setAttribute(item.Key, (string)item.Value);
+                    else ok = setAttribute(item.Key, Convert.ToInt64(item.Value));
+                    if (!ok)
+                        throw new Exception("Attribute " + item.Key + " could not be set");
+                }
+                DataEvent?.Invoke(this, new DataEventArgs(MessageDataEventType.DATA_SET));
+            }
+        }
 
         public object Data { get; private set; }
 
@@ -147,6 +188,33 @@ namespace BrameLix.reflection
                 }
             }
             return defaults;
+        }
+
+        /// <summary>
+        /// Writes a default set, not current values: prefix plus key names the attribute, an
+        /// unknown name throws, and a value is unboxed to the attribute's exact type. The set's
+        /// name, default when null, joins DefaultNames.
+        /// </summary>
+        public void setDefaultValues(Dictionary<string, object> values, string defaultName = null, string attributePrefix = "")
+        {
+            if (defaultName == null)
+                defaultName = "default";
+            foreach (var item in values)
+            {
+                var att = this.getAttributeInfo(attributePrefix + item.Key);
+                if (att == null)
+                    throw new Exception("Unknown attribute " + attributePrefix + item.Key);
+                if (att is DataInfoBoolAttribute)
+                    ((DataInfoBoolAttribute)att).Defaults[defaultName] = (bool)item.Value;
+                else if (att is DataInfoNumberAttribute)
+                    ((DataInfoNumberAttribute)att).Defaults[defaultName] = (long)item.Value;
+                else if (att is DataInfoStringAttribute)
+                    ((DataInfoStringAttribute)att).Defaults[defaultName] = (string)item.Value;
+                else
+                    throw new Exception("Type mismatch");
+            }
+            if (!this.DefaultNames.Contains(defaultName))
+                this.DefaultNames.Add(defaultName);
         }
 
         public event EventHandler<DataChangedEventArgs> DataChanged;

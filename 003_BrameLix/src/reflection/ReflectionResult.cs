@@ -1,5 +1,6 @@
 /*
- * Carries the code and type of a reflection read or write; Success is true only for SUCCESS.
+ * Carries the code and type of a reflection read or write; Success is true only for OK with a
+ * member of the right type found.
  */
 namespace BrameLix.reflection
 {
@@ -8,6 +9,6 @@ namespace BrameLix.reflection
         public ReflectionResultCode ResultCode { get; internal set; }
         public ReflectionType ResultType { get; internal set; }
 
-        public bool Success { get => ResultCode == ReflectionResultCode.SUCCESS; }
+        public bool Success { get => ResultCode == ReflectionResultCode.OK && ResultType != ReflectionType.NOT_FOUND; }
     }
 }

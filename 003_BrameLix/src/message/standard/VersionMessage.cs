@@ -145,12 +145,12 @@ namespace BrameLix.message.standard
             string[] v2_array = v2.Split('.');
 
             // Parts are compared left to right as integers, so "1.10" ranks above "1.9", and the
-            // first differing part decides the result of 1 or -1. Each part must parse with
-            // Convert.ToInt32, or a FormatException is thrown.
-            for (int i = 0; i < v1_array.Length; i++)
+            // first differing part decides the result of 1 or -1; missing parts count as 0. Each
+            // part must parse with Convert.ToInt32, or a FormatException is thrown.
+            for (int i = 0; i < Math.Max(v1_array.Length, v2_array.Length); i++)
             {
-                int v1_num = Convert.ToInt32(v1_array[i]);
-                int v2_num = Convert.ToInt32(v2_array[i]);
+                int v1_num = i < v1_array.Length ? Convert.ToInt32(v1_array[i]) : 0;
+                int v2_num = i < v2_array.Length ? Convert.ToInt32(v2_array[i]) : 0;
                 if (v1_num > v2_num)
                 {
                     return 1;

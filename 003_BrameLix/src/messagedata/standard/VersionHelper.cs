@@ -188,13 +188,12 @@ namespace BrameLix.messagedata.standard
             string[] v1Split = v1.Split('.');
             string[] v2Split = v2.Split('.');
 
-            // The loop runs over v1's parts only, so parts of v2 beyond them are never read: "1.2"
-            // against "1.2.5" returns 0. Each part must parse as an integer, otherwise
-            // Convert.ToInt32 throws.
-            for (int i = 0; i < v1Split.Length; i++)
+            // Missing parts count as 0: "1.2" against "1.2.5" returns -1. Each part must parse as
+            // an integer, otherwise Convert.ToInt32 throws.
+            for (int i = 0; i < Math.Max(v1Split.Length, v2Split.Length); i++)
             {
-                int v1Value = Convert.ToInt32(v1Split[i]);
-                int v2Value = Convert.ToInt32(v2Split[i]);
+                int v1Value = i < v1Split.Length ? Convert.ToInt32(v1Split[i]) : 0;
+                int v2Value = i < v2Split.Length ? Convert.ToInt32(v2Split[i]) : 0;
 
                 if (v1Value > v2Value)
                 {
