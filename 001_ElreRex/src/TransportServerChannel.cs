@@ -1,7 +1,7 @@
 using System;
 using System.Net.Sockets;
 using System.IO;
-using VALLATECLogging;
+using STHLogging;
 using VALLATECTransportServerCommand;
 using System.Threading;
 using System.Threading.Tasks;

@@ -1,7 +1,7 @@
 using System;
 using System.Net.Sockets;
 using System.IO;
-using VALLATECLogging;
+using STHLogging;
 using Newtonsoft.Json;
 using VALLATECTransportServerCommand.command;
 using VALLATECTransportServerCommand;
