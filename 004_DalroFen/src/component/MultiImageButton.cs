@@ -11,9 +11,17 @@ using System.Windows.Input;
 
 namespace DalroFen.component
 {
+	/// <summary>
+	/// A grid that allows all ImageButtons inside to react on the same mouse-events
+	/// whenever one imagebutton would react
+	/// </summary>
 	public class MultiImageButton : Grid
 	{
-
+		/// <summary>
+		/// The preview events tunnel down to the grid before any child sees them, so every
+		/// ImageButton gets the same move, press and release whichever child was hit. MouseEnter
+		/// and MouseLeave fire for the grid as a whole.
+		/// </summary>
 		public MultiImageButton() 
 		{
 			MouseEnter += OnMouseEnter;
@@ -23,6 +31,11 @@ namespace DalroFen.component
 			PreviewMouseLeftButtonUp += OnPreviewMouseUp;
 		}
 
+		/// <summary>
+		/// annouces Mouse Enter to all Images of the Grid
+		/// </summary>
+		/// <param name="sender"></param>
+		/// <param name="e"></param>
 		private void OnMouseEnter(object sender, MouseEventArgs e)
 		{
 			// The children are read again on every event, so buttons added later are included.
@@ -31,10 +44,16 @@ namespace DalroFen.component
 				ImageButton btn = obj as ImageButton;
 				if (btn != null)
 				{
+					// The sender passed on is the grid, not the image button receiving the call.
 					btn.OnMouseEnter(sender, e);
 				}
 			}
 		}
+		/// <summary>
+		/// annouces Mouse Leave to all Images of the Grid
+		/// </summary>
+		/// <param name="sender"></param>
+		/// <param name="e"></param>
 		private void OnMouseLeave(object sender, MouseEventArgs e)
 		{
 			foreach (UIElement obj in Children)
@@ -47,6 +66,11 @@ namespace DalroFen.component
 			}
 		}
 
+		/// <summary>
+		/// annouces Mouse Move to all Images of the Grid PREVIEW
+		/// </summary>
+		/// <param name="sender"></param>
+		/// <param name="e"></param>
 		private void OnPreviewMouseMove(object sender, MouseEventArgs e)
 		{
 			foreach (UIElement obj in Children)
@@ -58,6 +82,11 @@ namespace DalroFen.component
 				}
 			}
 		}
+		/// <summary>
+		/// annouces Mouse Down to all Images of the Grid PREVIEW
+		/// </summary>
+		/// <param name="sender"></param>
+		/// <param name="e"></param>
 		private void OnPreviewMouseDown(object sender, MouseButtonEventArgs e)
 		{
 			foreach (UIElement obj in Children)
@@ -69,6 +98,11 @@ namespace DalroFen.component
 				}
 			}
 		}
+		/// <summary>
+		/// annouces Mouse Up to all Images of the Grid PREVIEW
+		/// </summary>
+		/// <param name="sender"></param>
+		/// <param name="e"></param>
 		private void OnPreviewMouseUp(object sender, MouseButtonEventArgs e)
 		{
 			foreach (UIElement obj in Children)

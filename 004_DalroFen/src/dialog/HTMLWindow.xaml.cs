@@ -7,7 +7,6 @@ using DalroFen.component;
 using DalroFen.util;
 using System.Windows.Threading;
 using System.Xml.Serialization;
-using DalroFen.xml;
 
 namespace DalroFen.dialog
 {

@@ -8,7 +8,6 @@ using DalroFen.component;
 using DalroFen.util;
 using System.Windows.Threading;
 using System.Xml.Serialization;
-using DalroFen.xml;
 using System.Windows.Media.Effects;
 using DalroFen.effect;
 

@@ -127,7 +127,7 @@ namespace DalroFen.component.data {
             get { return dataNameSmooth; }
             set {
                 dataNameSmooth = value;
-                smoothChangeHandler.AutoUpdate = String.IsNullOrEmpty (dataNameSmooth) ? AutoUpdate.DISABLED : AutoUpdate.UPDATE;
+                smoothChangeHandler.AutoUpdate = String.IsNullOrEmpty (dataNameSmooth) ? AutoUpdate.DISABLED : AutoUpdate.ENABLED;
             }
         }
 

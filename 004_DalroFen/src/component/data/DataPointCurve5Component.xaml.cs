@@ -157,7 +157,7 @@ namespace DalroFen.component.data
             {
                 dataNameSmooth = value;
                 smoothChangeHandler.AutoUpdate = string.IsNullOrEmpty(dataNameSmooth) ? 
-                    AutoUpdate.DISABLED : AutoUpdate.TRIGGER;
+                    AutoUpdate.DISABLED : AutoUpdate.ENABLED;
             }
         }
 

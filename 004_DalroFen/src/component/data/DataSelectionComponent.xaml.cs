@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using DalroFen.vocabulary;
 using DalroFen.component.data.provider;
 
 namespace DalroFen.component.data {

@@ -18,7 +18,7 @@ namespace DalroFen.component.data.util
 		public DataComponentValueChangeHandler(FrameworkElement component)
 		{
 			this.handlingComponent = component;
-			this.AutoUpdate = STHControlManager.DATACOMPONENT_AUTOUPDATE;
+			this.AutoUpdate = VALLATECControlManager.DATACOMPONENT_AUTOUPDATE;
 			this.handlingComponent.Unloaded += OnUnloaded;
 			this.handlingComponent.Loaded += OnLoaded;
 			this.DataProvider = provider.DataProvider.getProvider("default");
@@ -149,7 +149,7 @@ namespace DalroFen.component.data.util
 		{
 			this.handlingComponent = component;
 			this.VisibilityElement = component;
-            this.AutoUpdate = STHControlManager.DATACOMPONENT_AUTOUPDATE;
+            this.AutoUpdate = VALLATECControlManager.DATACOMPONENT_AUTOUPDATE;
 			this.handlingComponent.Unloaded += OnUnloaded;
 			this.handlingComponent.Loaded += OnLoaded;
 			this.DataProvider = provider.DataProvider.getProvider("default");
