@@ -4,6 +4,7 @@ using Fernwartung_Client.communication;
 using Fernwartung_Client.communication.messages;
 using Fernwartung_Client.filetransfer;
 using BrameLix.connection;
+using BrameLix.connection.provider;
 using STHLogging;
 using ElreRex;
 using DalbeMex.filesystem;
@@ -46,7 +47,7 @@ namespace Fernwartung_Client
             {
                 clear();
 
-                NetworkStreamCommunication connection = new NetworkStreamCommunication(channel.Stream, channel.CancelToken);
+                NetworkStreamConnection connection = new ChannelConnection(channel.Stream);
                 this.controlConnection = new DataConnection(connection);
                 this.controlConnection.SingleWire = false;
                 this.controlConnection.SingleWireEmulation = false;
@@ -174,6 +175,18 @@ namespace Fernwartung_Client
             this.clear();
 
             Log.logInfo("Control channel closed");
+        }
+
+        /// <summary>
+        /// The channel's byte link. DataConnection resets its link when it is made, and a reset of
+        /// a NetworkStreamConnection drops the input already waiting: here that would be the first
+        /// request, so this link's reset keeps it.
+        /// </summary>
+        private class ChannelConnection : NetworkStreamConnection, IConnection
+        {
+            public ChannelConnection(System.Net.Sockets.NetworkStream stream) : base(stream) { }
+
+            void IConnection.reset() { }
         }
 
         private void getDirectoryStructure(string path)
