@@ -80,6 +80,7 @@ namespace DalroFen.component
 			if (this.datetimeControl == null)
 			{
 				this.datetimeControl = new DateTimeBoxPopup();
+				this.datetimeControl.btnOk.Click += this.OnDropCancel;
 				this.datetimeControl.btnCancel.Click += this.OnDropCancel;
 				this.popup.Child = this.datetimeControl;
 				// Once the pointer has been inside the popup, a click outside closes it.

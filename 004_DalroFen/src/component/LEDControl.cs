@@ -62,9 +62,10 @@ namespace DalroFen.component
 			blinkTimer.Tick += BlinkTimer_Tick;
 			isBlinkVisible = true;
 
+			// LEDState starts as OFF, which raises no change, so the OFF image is shown here.
 			// UpdateLedVisual sets the timer interval itself before every start, so blinking does
-			// not depend on these assignments.
-			this.LEDState = LEDState.OFF;
+			// not depend on the period assignment.
+			UpdateLedVisual();
 			this.LEDPeriod = 500;
 		}
 

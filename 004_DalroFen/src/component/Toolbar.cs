@@ -334,8 +334,8 @@ namespace DalroFen.component
                 Vector diff = dragStartPoint.Value - mousePos;
 
                 if (e.LeftButton == MouseButtonState.Pressed &&
-                    Math.Abs(diff.X) > SystemParameters.MinimumHorizontalDragDistance ||
-                    Math.Abs(diff.Y) > SystemParameters.MinimumVerticalDragDistance)
+                    (Math.Abs(diff.X) > SystemParameters.MinimumHorizontalDragDistance ||
+                    Math.Abs(diff.Y) > SystemParameters.MinimumVerticalDragDistance))
                 {
                     // Get the dragged item
                     ClippingBorder rect = getClippingBorder(sender);

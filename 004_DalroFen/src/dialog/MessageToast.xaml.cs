@@ -36,6 +36,8 @@ namespace DalroFen.dialog
             // it; owner must not be null.
             owner.LocationChanged += OnActivated;
             owner.SizeChanged += OnActivated;
+            // Once closed, the toast stops following the owner.
+            Closed += (sender, e) => { owner.LocationChanged -= OnActivated; owner.SizeChanged -= OnActivated; };
         }
 
         /// <summary>

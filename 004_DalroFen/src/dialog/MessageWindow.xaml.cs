@@ -53,6 +53,8 @@ namespace DalroFen.dialog
         /// </summary>
         private void OnActivated(object sender, EventArgs e)
         {
+            // Detached after the first time, so that a later activation does not scale the size again.
+            Activated -= OnActivated;
             ScaleTransform tf = new ScaleTransform(VALLATECControlManager.SCALE, VALLATECControlManager.SCALE, 0, 0);
             windowBorder.RenderTransform = tf;
             // The window is enlarged by SCALE so the scaled content fits; ActualWidth 400 with

@@ -41,6 +41,8 @@ namespace DalroFen.dialog
 
         private void OnActivated(object sender, EventArgs e)
         {
+            // Detached after the first time, so that a later activation does not scale the size again.
+            Activated -= OnActivated;
             // Scaling is centred at 0,0, so the content grows right and down and the window size
             // must grow by the same factor to avoid clipping it.
             ScaleTransform tf = new ScaleTransform(VALLATECControlManager.SCALE, VALLATECControlManager.SCALE, 0, 0);

@@ -40,6 +40,8 @@ namespace DalroFen.dialog
 
         private void OnActivated(object sender, EventArgs e)
         {
+            // Detached after the first time, so that a later activation does not scale the size again.
+            Activated -= OnActivated;
             ScaleTransform tf = new ScaleTransform(VALLATECControlManager.SCALE, VALLATECControlManager.SCALE, 0, 0);
             windowBorder.RenderTransform = tf;
             // Width and height are multiplied by SCALE because the render transform enlarges the

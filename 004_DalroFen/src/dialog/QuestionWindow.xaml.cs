@@ -45,6 +45,8 @@ namespace DalroFen.dialog
         /// </summary>
         void OnActivated(object sender, EventArgs e)
         {
+            // Detached after the first time, so that a later activation does not scale the size again.
+            Activated -= OnActivated;
             ScaleTransform transform = new ScaleTransform(VALLATECControlManager.SCALE, VALLATECControlManager.SCALE);
 
             this.windowBorder.RenderTransform = transform;

@@ -54,6 +54,8 @@ namespace DalroFen.dialog
 
         private void OnActivated(object sender, EventArgs e)
         {
+            // Detached after the first time, so that a later activation does not scale the size again.
+            Activated -= OnActivated;
             ScaleTransform tf = new ScaleTransform(VALLATECControlManager.SCALE, VALLATECControlManager.SCALE, 0, 0);
             windowBorder.RenderTransform = tf;
             // The window is enlarged by the same factor as the render transform so the scaled

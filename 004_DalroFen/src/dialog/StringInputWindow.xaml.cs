@@ -37,6 +37,8 @@ namespace DalroFen.dialog
 
         private void OnActivated(object sender, EventArgs e)
         {
+            // Detached after the first time, so that a later activation does not scale the size again.
+            Activated -= OnActivated;
             ScaleTransform tf = new ScaleTransform(VALLATECControlManager.SCALE, VALLATECControlManager.SCALE, 0, 0);
             windowBorder.RenderTransform = tf;
             // The window grows by the scale factor so the scaled border is not clipped.

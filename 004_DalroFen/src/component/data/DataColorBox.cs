@@ -217,7 +217,6 @@ namespace DalroFen.component.data
                             dataHandler.DataProvider.setValue(DataName + ".blue", blue);
                         }
                     }
-                    fireValueChange();
                 }
                 fireValueChange();
             }
@@ -355,8 +354,10 @@ namespace DalroFen.component.data
 
             protected override void OnDataValueChanged(object sender, ValueChangeEventArgs e)
             {
-                // Test if changed value is used by content value
-                if (e.needUpdate(dataName + ".red") ||
+                // Test if changed value is used by content value: the packed value itself, or
+                // one of its three parts
+                if (e.needUpdate(dataName) ||
+                        e.needUpdate(dataName + ".red") ||
                         e.needUpdate(dataName + ".green") ||
                         e.needUpdate(dataName + ".blue")
                     ) {

@@ -97,6 +97,7 @@ namespace DalroFen.component.data {
 				for (int i = 0; i < numerbox.Length; i++) {
 					numerbox[i].DataProviderName = value;
 				}
+				smoothChangeHandler.DataProviderName = value;
 			}
 		}
 

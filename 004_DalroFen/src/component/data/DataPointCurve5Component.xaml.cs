@@ -121,6 +121,7 @@ namespace DalroFen.component.data
                 {
                     numerbox[i].DataProviderName = value;
                 }
+                smoothChangeHandler.DataProviderName = value;
 
             }
         }

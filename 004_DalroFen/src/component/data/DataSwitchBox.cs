@@ -111,7 +111,7 @@ namespace DalroFen.component.data {
                     long valueDefault = DataProvider.getDefaultValue (DataName);
                     String value = "";
                     if (BitPosition >= 0) {
-                        int bitvalue = (valueDefault & (1 << BitPosition)) != 0 ? 1 : 0;
+                        int bitvalue = (valueDefault & (1L << BitPosition)) != 0 ? 1 : 0;
                         value = DataProvider.getItemName (resourcename, bitvalue);
                         // When no item name exists, the raw default number is shown.
                         if (value == null || value == "") {
@@ -157,7 +157,7 @@ namespace DalroFen.component.data {
                 if (BitPosition >= 0) {
                     // In bit mode the switch is on when the bit is set. In whole mode any nonzero
                     // value is on.
-                    setValue ((dataHandler.DataProvider.getValue (DataName) & (1 << BitPosition)) != 0);
+                    setValue ((dataHandler.DataProvider.getValue (DataName) & (1L << BitPosition)) != 0);
                 } else {
                     setValue (dataHandler.DataProvider.getValue (DataName) != 0);
                 }
@@ -175,8 +175,8 @@ namespace DalroFen.component.data {
                     // Read-modify-write keeps the other bits. Stored 10 (1010), BitPosition 0,
                     // switched on, gives 11 (1011). Bit 1 switched off gives 8.
                     long tmp = dataHandler.DataProvider.getValue (DataName);
-                    tmp &= ~(1 << BitPosition);
-                    if (getValue ()) tmp |= (1 << BitPosition);
+                    tmp &= ~(1L << BitPosition);
+                    if (getValue ()) tmp |= (1L << BitPosition);
                     dataHandler.DataProvider.setValue (DataName, tmp);
                 } else {
                     // Whole mode stores exactly 0 or 1.

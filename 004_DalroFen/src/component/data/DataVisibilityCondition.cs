@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows;
 using Soukoku.ExpressionParser;
 
@@ -19,13 +20,13 @@ namespace DalroFen.component.data {
 			set { 
 				condition = value;
 				if (!String.IsNullOrEmpty (condition)) {
-					// BITAND and BITOR are replaced before AND and OR, otherwise "BITAND" would
-					// become "BIT&&". Example: "A > 1 AND B < 3" becomes "A > 1 && B < 3" with
+					// Only whole words are replaced, so names such as ERROR_STATE or STANDBY keep
+					// their letters. Example: "A > 1 AND B < 3" becomes "A > 1 && B < 3" with
 					// variables A and B.
-					condition = condition.Replace ("BITAND", "&");
-					condition = condition.Replace ("BITOR", "|");
-					condition = condition.Replace ("AND", "&&");
-					condition = condition.Replace ("OR", "||");
+					condition = Regex.Replace (condition, @"\bBITAND\b", "&");
+					condition = Regex.Replace (condition, @"\bBITOR\b", "|");
+					condition = Regex.Replace (condition, @"\bAND\b", "&&");
+					condition = Regex.Replace (condition, @"\bOR\b", "||");
 					VariableList.Clear();
 					// Tokens are split on spaces, parentheses and operator characters. Numeric
 					// tokens such as "3" or "-0.5" are not variables.
@@ -51,9 +52,9 @@ namespace DalroFen.component.data {
 
 				String tmp = condition;
 				foreach (String key in VariableList) {
-					// Each variable name is replaced as text by its current value before
-					// evaluation.
-					tmp = tmp.Replace (key, "" + dataProvider.getValue(key));
+					// Each variable name is replaced as a whole word by its current value before
+					// evaluation, so SPEED leaves SPEED_MAX alone.
+					tmp = Regex.Replace (tmp, @"\b" + Regex.Escape (key) + @"\b", "" + dataProvider.getValue(key));
 				}
 				ExpressionToken result = evaluator.Evaluate (tmp, false);
 				return result.IsTrue (result.Value);
