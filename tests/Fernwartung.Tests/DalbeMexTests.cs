@@ -325,7 +325,10 @@ namespace Fernwartung.Tests
             Assert.False(first.alreadyRunning);
             Assert.True(new SingleRunApplication(name).alreadyRunning);
             first.unLock();
-            new System.Threading.Thread(() => new SingleRunApplication("fw_" + Guid.NewGuid().ToString("N"))).Start();
+            // Dropped without unLock: its finalizer must not end the process.
+            var thread = new System.Threading.Thread(() => new SingleRunApplication("fw_" + Guid.NewGuid().ToString("N")));
+            thread.Start();
+            thread.Join();
             GC.Collect();
             GC.WaitForPendingFinalizers();
         }
