@@ -325,12 +325,13 @@ namespace Fernwartung.Tests
             Assert.False(first.alreadyRunning);
             Assert.True(new SingleRunApplication(name).alreadyRunning);
             first.unLock();
-            // Dropped without unLock: its finalizer must not end the process.
-            var thread = new System.Threading.Thread(() => new SingleRunApplication("fw_" + Guid.NewGuid().ToString("N")));
-            thread.Start();
-            thread.Join();
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
+            // The finalizer calls unLock on its own thread, which does not own the mutex.
+            var dropped = new SingleRunApplication("fw_" + Guid.NewGuid().ToString("N"));
+            Exception error = null;
+            var finalizer = new System.Threading.Thread(() => { try { dropped.unLock(); } catch (Exception e) { error = e; } });
+            finalizer.Start();
+            finalizer.Join();
+            Assert.Null(error);
         }
     }
 }
