@@ -99,7 +99,8 @@ namespace ElreRex
             bool notifyDisconnectedOnce = true;
             try
             {
-                Thread.CurrentThread.Name = "TransportServerChannel";
+                if (Thread.CurrentThread.Name == null)
+                    Thread.CurrentThread.Name = "TransportServerChannel";
                 client = new TcpClient(TransportServerClient.Server, TransportServerClient.Port);
                 Stream = client.GetStream();
                 reader = new StreamReader(Stream, System.Text.Encoding.UTF8);

@@ -172,7 +172,8 @@ namespace ElreRex
             String cmd = null, arg = null;
             try
             {
-                Thread.CurrentThread.Name = "TransportServerClient";
+                if (Thread.CurrentThread.Name == null)
+                    Thread.CurrentThread.Name = "TransportServerClient";
                 State = ConnectionState.CONNECTING;
                 ConnectionChanged?.Invoke(this, new ConnectionChangedEventArgs(ConnectionState.CONNECTING));
                 // Connecting and the handshake happen here rather than in connect(), so a refused
