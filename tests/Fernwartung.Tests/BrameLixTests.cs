@@ -211,6 +211,37 @@ namespace Fernwartung.Tests
         }
 
         [Fact]
+        public void MessageFactoryMessage_PlainDefaultAttributesFormTheDefaultSet()
+        {
+            var factory = new MessageFactory();
+            factory.load(@"<messages><message name=""plain"">
+  <variable name=""gain"" type=""uint16"" default=""5"" />
+  <variable name=""enabled"" type=""bool"" default=""true"" />
+  <string name=""label"" size=""8"" default=""abc"" />
+  <buffer name=""raw"" size=""2"" default=""1,2"" />
+</message></messages>");
+            var msg = factory.getMessage("plain");
+            msg.setAttribute("gain", 9L);
+            msg.setAttribute("enabled", false);
+            msg.setAttribute("label", "x");
+            msg.setAttribute("raw", new byte[] { 7, 7 });
+            msg.setDefaultValues();
+            Assert.Equal(5, msg.getAttributeLong("gain"));
+            Assert.True(msg.getAttributeBool("enabled"));
+            Assert.Equal("abc", msg.getAttributeString("label"));
+            Assert.Equal(new byte[] { 1, 2 }, msg.getAttributeBuffer("raw"));
+
+            msg.setAttribute("enabled", false);
+            msg.setAttribute("label", "x");
+            msg.setAttribute("raw", new byte[] { 7, 7 });
+            msg.import("gain = 77");
+            Assert.Equal(77, msg.getAttributeLong("gain"));
+            Assert.True(msg.getAttributeBool("enabled"));
+            Assert.Equal("abc", msg.getAttributeString("label"));
+            Assert.Equal(new byte[] { 1, 2 }, msg.getAttributeBuffer("raw"));
+        }
+
+        [Fact]
         public void MessageFactoryMessage_ExportsAndImportsFileAndZip()
         {
             using (var dir = new TestDir())

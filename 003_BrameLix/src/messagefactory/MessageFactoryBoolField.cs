@@ -104,8 +104,8 @@ namespace BrameLix.messagefactory
 
 
         /// <summary>
-        /// A null or empty name means default. Only the Defaults dictionary is consulted, never
-        /// DefaultValue, and a missing entry throws.
+        /// A null or empty name means default, which is DefaultValue where Defaults has no entry of
+        /// that name; a missing entry throws.
         /// </summary>
         public override void setDefaultValues(string name)
         {
@@ -115,6 +115,7 @@ namespace BrameLix.messagefactory
             }
             if (!Defaults.ContainsKey(name))
             {
+                if (name == "default" && DefaultValue != null) { Value = DefaultValue.Value; return; }
                 throw new Exception("Default '" + name + "' not available");
             }
             Value = Defaults[name];

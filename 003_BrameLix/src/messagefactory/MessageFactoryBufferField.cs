@@ -103,9 +103,15 @@ namespace BrameLix.messagefactory
 
         public override void setDefaultValues(string name)
         {
-            // A null or empty name selects the "default" entry; a name that is absent throws.
+            // A null or empty name selects the "default" entry, which is DefaultValue where Defaults
+            // has none; a name that is absent throws.
             if (string.IsNullOrEmpty(name))
                 name = "default";
+            if (!this.Defaults.ContainsKey(name) && name == "default" && this.DefaultValue != null)
+            {
+                this.Value = this.DefaultValue;
+                return;
+            }
             if (!this.Defaults.ContainsKey(name)) throw new Exception("Default '" + name + "' not available");
             this.Value = this.Defaults[name];
         }

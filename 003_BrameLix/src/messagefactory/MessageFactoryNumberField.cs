@@ -228,7 +228,8 @@ namespace BrameLix.messagefactory
         }
 
         /// <summary>
-        /// A null or empty name means default; only Defaults is read, and a missing entry throws.
+        /// A null or empty name means default, which is DefaultValue where Defaults has no entry of
+        /// that name; a missing entry throws.
         /// </summary>
         public override void setDefaultValues(string name)
         {
@@ -237,6 +238,7 @@ namespace BrameLix.messagefactory
                 name = "default";
             }
             if (!Defaults.ContainsKey(name)) {
+                if (name == "default" && DefaultValue != null) { Value = DefaultValue.Value; return; }
                 throw new Exception("Default '" + name + "' not available");
             }
             Value = Defaults[name];

@@ -137,8 +137,8 @@ namespace BrameLix.messagefactory
         }
 
         /// <summary>
-        /// null or empty selects default, which is looked up only in Defaults; DefaultValue is not
-        /// consulted, and an unknown name throws.
+        /// null or empty selects default, which is DefaultValue where Defaults has no entry of that
+        /// name; an unknown name throws.
         /// </summary>
         public override void setDefaultValues(string name)
         {
@@ -149,6 +149,7 @@ namespace BrameLix.messagefactory
 
             if (!Defaults.ContainsKey(name))
             {
+                if (name == "default" && DefaultValue != null) { Value = DefaultValue; return; }
                 throw new Exception("Default '" + name + "' not available");
             }
 
