@@ -107,12 +107,11 @@ namespace BrameLix.messagefactory
             // has none; a name that is absent throws.
             if (string.IsNullOrEmpty(name))
                 name = "default";
-            if (!this.Defaults.ContainsKey(name) && name == "default" && this.DefaultValue != null)
+            if (!this.Defaults.ContainsKey(name))
             {
-                this.Value = this.DefaultValue;
-                return;
+                if (name == "default" && this.DefaultValue != null) { this.Value = this.DefaultValue; return; }
+                throw new Exception("Default '" + name + "' not available");
             }
-            if (!this.Defaults.ContainsKey(name)) throw new Exception("Default '" + name + "' not available");
             this.Value = this.Defaults[name];
         }
 
