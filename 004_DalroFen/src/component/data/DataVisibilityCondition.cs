@@ -53,8 +53,9 @@ namespace DalroFen.component.data {
 				String tmp = condition;
 				foreach (String key in VariableList) {
 					// Each variable name is replaced as a whole name by its current value before
-					// evaluation, so SPEED leaves SPEED_MAX and SPEED.max alone.
-					tmp = Regex.Replace (tmp, @"(?<![\w.])" + Regex.Escape (key) + @"(?![\w.])", "" + dataProvider.getValue(key));
+					// evaluation, so SPEED leaves SPEED_MAX and SPEED.max alone; a lone operator
+					// such as "+" has no word edge and stays an operator.
+					tmp = Regex.Replace (tmp, @"(?<!\.)\b" + Regex.Escape (key) + @"\b(?!\.)", "" + dataProvider.getValue(key));
 				}
 				ExpressionToken result = evaluator.Evaluate (tmp, false);
 				return result.IsTrue (result.Value);
