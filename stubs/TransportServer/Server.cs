@@ -37,8 +37,7 @@ namespace TransportServer
 
             public void send(string line)
             {
-                var data = Encoding.UTF8.GetBytes(line + "\n");
-                lock (this) Stream.Write(data, 0, data.Length);
+                lock (this) sendLine(Stream, line);
             }
         }
 
