@@ -33,7 +33,7 @@ namespace ElreRex
         public NetworkStream Stream { get; private set; }
 
         private TcpClient client;
-        private StreamReader reader;
+        private TextReader reader;
         private bool disconnect_tcpclient;
         public CancellationTokenSource CancelToken { get; private set; } = new CancellationTokenSource();
 
@@ -103,7 +103,7 @@ namespace ElreRex
                     Thread.CurrentThread.Name = "TransportServerChannel";
                 client = new TcpClient(TransportServerClient.Server, TransportServerClient.Port);
                 Stream = client.GetStream();
-                reader = new StreamReader(Stream, System.Text.Encoding.UTF8);
+                reader = new LineReader(Stream);
 
                 // Read synchronously, so this pool thread blocks until the greeting line or a
                 // socket failure.
@@ -169,7 +169,7 @@ namespace ElreRex
             // Whatever the outcome, the channel removes itself from the client list and reports
             // DISCONNECTED, even after an earlier ERROR or REJECTED event.
             Connected = false;
-            if (client!=null && client.Connected)
+            if (client!=null)
             {
                 try
                 {
@@ -195,6 +195,32 @@ namespace ElreRex
         {
             get;
             private set;
+        }
+
+        /// <summary>
+        /// Reads the protocol lines byte by byte, so the bytes the server sends right behind the
+        /// CONNECTED line stay in Stream for the handlers.
+        /// </summary>
+        private class LineReader : TextReader
+        {
+            private readonly Stream stream;
+
+            public LineReader(Stream stream)
+            {
+                this.stream = stream;
+            }
+
+            public override string ReadLine()
+            {
+                var bytes = new System.Collections.Generic.List<byte>();
+                int b;
+                while ((b = stream.ReadByte()) >= 0 && b != '\n')
+                {
+                    bytes.Add((byte)b);
+                }
+                if (b < 0 && bytes.Count == 0) return null;
+                return System.Text.Encoding.UTF8.GetString(bytes.ToArray()).TrimEnd('\r');
+            }
         }
     }
 }

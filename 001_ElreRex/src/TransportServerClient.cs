@@ -88,10 +88,13 @@ namespace ElreRex
 
         /// <summary>
         /// Returns at once; the connect, login and read loop run on a pool task, so results arrive
-        /// only through ConnectionChanged and State.
+        /// only through ConnectionChanged and State. A token that an earlier disconnect() cancelled
+        /// is replaced, so the new session's loop runs.
         /// </summary>
         public void connect()
         {
+            if (cancelToken.IsCancellationRequested)
+                cancelToken = new CancellationTokenSource();
             Task.Run(() => threadProc());
         }
 
@@ -145,7 +148,8 @@ namespace ElreRex
 
         /// <summary>
         /// The getter returns the last value the server confirmed, not the value last assigned;
-        /// setting only sends a request and the field changes when a DISCOVERY reply arrives.
+        /// setting only sends a request, once the server confirmed CONNECTED, and the field changes
+        /// when a DISCOVERY reply arrives.
         /// </summary>
         public bool Discovery
         {
@@ -157,7 +161,8 @@ namespace ElreRex
             {
                 DiscoveryCommandData data = new DiscoveryCommandData();
                 data.Discovery = value;
-                sendLine("DISCOVERY" + JsonConvert.SerializeObject(data));
+                if (Connected)
+                    sendLine("DISCOVERY" + JsonConvert.SerializeObject(data));
             }
         }
 
@@ -296,9 +301,12 @@ namespace ElreRex
                 State = ConnectionState.DISCONNECTED_ERROR;
                 ConnectionChanged?.Invoke(this, new ConnectionChangedEventArgs(ConnectionState.DISCONNECTED_ERROR));
             }
-            // Runs after every exit path, normal or failed, so Connected is always false once the
-            // task ends.
+            // Runs after every exit path, normal or failed, so Connected is always false and the
+            // socket is closed once the task ends.
             Connected = false;
+            ClientData.ApplicationDataChanged -= OnApplicationDataChanged;
+            reader?.Dispose();
+            client?.Close();
             // A more specific end state set earlier is kept, and only a clean end raises a
             // separate DISCONNECTED event.
             if (State != ConnectionState.DISCONNECTED_LOGIN_REJECTED && State != ConnectionState.DISCONNECTED_ERROR)

@@ -23,8 +23,8 @@ namespace ElreRex
             // If the registry read fails, OSName stays null and construction still succeeds.
             try
             {
-                RegistryKey localKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion");
-                OSName = (string)localKey.GetValue("ProductName");
+                using (RegistryKey localKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion"))
+                    OSName = (string)localKey.GetValue("ProductName");
             }
             catch { }
             ObservableDictionary<string, string> info = new ObservableDictionary<string,string>();

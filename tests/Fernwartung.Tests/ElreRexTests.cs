@@ -172,6 +172,66 @@ namespace Fernwartung.Tests
             client.disconnect();
         }
 
+        /// <summary>A server of one connection that greets and hands its raw stream to the test.</summary>
+        private static NetworkStream accept(TcpListener listener)
+        {
+            var stream = listener.AcceptTcpClient().GetStream();
+            stream.ReadTimeout = 5000;
+            var greeting = Encoding.UTF8.GetBytes("TRANSPORTSERVER: 1.0\n");
+            stream.Write(greeting, 0, greeting.Length);
+            return stream;
+        }
+
+        [Fact]
+        public void BytesSentWithTheConnectedLineReachTheHandler()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var client = new TransportServerClient("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+            var received = new BlockingCollection<string>();
+            client.ChannelConnectionHandler += (s, e) =>
+            {
+                var buffer = new byte[3];
+                int read = 0;
+                e.Channel.Stream.ReadTimeout = 5000;
+                while (read < 3) read += e.Channel.Stream.Read(buffer, read, 3 - read);
+                received.Add(string.Join(",", buffer));
+            };
+            new TransportServerChannel(client, "c1", "filetransfer", "control").connect();
+            var stream = accept(listener);
+            Assert.Equal("CHANNELID: c1", readLine(stream));
+            var packet = Encoding.UTF8.GetBytes("CONNECTED\n").Concat(new byte[] { 1, 2, 3 }).ToArray();
+            stream.Write(packet, 0, packet.Length);
+            Assert.True(received.TryTake(out var text, 10000));
+            Assert.Equal("1,2,3", text);
+            listener.Stop();
+        }
+
+        [Fact]
+        public void SessionEndClosesTheSocketAndConnectWorksAgain()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var client = new TransportServerClient("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+            // Before connect there is no stream yet: nothing is sent.
+            client.Discovery = true;
+            client.connect();
+            var stream = accept(listener);
+            Assert.StartsWith("CLIENTID: ", readLine(stream));
+            Assert.StartsWith("LOGIN{", readLine(stream));
+            var line = Encoding.UTF8.GetBytes("DISCONNECT\n");
+            stream.Write(line, 0, line.Length);
+            Assert.Equal(-1, stream.ReadByte());
+            Assert.True(Wait.Until(() => client.State == State.DISCONNECTED));
+            listener.Stop();
+
+            client = connect();
+            client.disconnect();
+            client.connect();
+            Assert.True(Wait.Until(() => client.State == State.CONNECTED));
+            client.disconnect();
+        }
+
         [Fact]
         public void InfoChangesReachTheServerAsSet()
         {
