@@ -239,6 +239,10 @@ namespace Fernwartung.Tests
             Assert.True(msg.getAttributeBool("enabled"));
             Assert.Equal("abc", msg.getAttributeString("label"));
             Assert.Equal(new byte[] { 1, 2 }, msg.getAttributeBuffer("raw"));
+
+            // A set named "default" beside the plain default= value.
+            msg.setDefaultValues(new Dictionary<string, object> { { "label", "def" } }, "default");
+            Assert.Equal("def", ((DataInfoStringAttribute)msg.getAttributeInfo("label")).Defaults["default"]);
         }
 
         [Fact]
@@ -288,6 +292,7 @@ namespace Fernwartung.Tests
             public const string TYPE_name = "string";
             public const long SIZE_name = 16;
             public long mode = 1;
+            public int count = 3;
             public bool active;
             public string name = "dev";
             public long level = 0;
@@ -296,6 +301,9 @@ namespace Fernwartung.Tests
 
             public void setDefaultValues() { mode = 2; active = true; name = "default"; }
             public void setFactoryValues() { mode = 5; name = "factory"; }
+            private void setServiceValues() { mode = 0; }
+            public double GainValues { get; set; }
+            public static Channel Template => new Channel();
         }
 
         [Fact]
@@ -306,14 +314,17 @@ namespace Fernwartung.Tests
             string text = ReflectionHelper.export(device);
             Assert.Contains("channels.1.gain = 7", text);
             Assert.Contains("name = \"dev\"", text);
+            Assert.Contains("count = 3", text);
+            Assert.DoesNotContain("Template", text);
 
             var target = new Device();
-            var result = ReflectionHelper.import(target, "mode = 1\nactive = true\nlevel = true\nchannels.1.gain = 9\nlimits.1 = 30\nnope = 1\n");
+            var result = ReflectionHelper.import(target, "mode = 1\nactive = true\nlevel = true\nchannels.1.gain = 9\nlimits.0 = x1\nlimits.1 = 30\nnope = 1\n");
             Assert.Equal(1, target.level);
             Assert.True(target.active);
             Assert.Equal(9, target.channels[1].gain);
             Assert.Equal(30, target.limits[1]);
             Assert.Contains("nope", result.Unknown);
+            Assert.Contains("limits.0", result.Errors);
             Assert.Contains("name", result.Missing);
             Assert.Equal("default", target.name);
 
@@ -329,7 +340,8 @@ namespace Fernwartung.Tests
         {
             var device = new Device();
             var info = ReflectionHelper.info(device);
-            Assert.Equal(new[] { "default", "factory" }, info.DefaultNames.OrderBy(n => n));
+            Assert.Equal(new[] { "default", "factory", "service" }, info.DefaultNames.OrderBy(n => n));
+            Assert.Equal(0L, info.getDefaultValue("mode", "service"));
             Assert.Equal(50, ((DataInfoRangeConstraint)((DataInfoNumberAttribute)info.getAttributeInfo("channels.0.gain")).Constraint).Max);
             Assert.Equal(new List<long> { 0, 1, 2, 5 }, ((DataInfoValuesConstraint)((DataInfoNumberAttribute)info.getAttributeInfo("mode")).Constraint).Values);
             Assert.Equal(5L, info.getDefaultValue("mode", "factory"));
@@ -366,6 +378,9 @@ namespace Fernwartung.Tests
             var version = new VersionMessage { device = 3, major = 1, minor = 2, patch = 3, serialnumber = 0x12AB34CD };
             var copy = new VersionMessage(version.getBuffer());
             Assert.Equal(version, copy);
+            Assert.Equal(version.GetHashCode(), copy.GetHashCode());
+            var record = new BrameLix.messagedata.standard.VersionMessage { major = 1 };
+            Assert.Equal(record.GetHashCode(), new BrameLix.messagedata.standard.VersionMessage(record.getBuffer()).GetHashCode());
             Assert.Equal(VersionMessage.SIZE, version.getBuffer().Length);
             Assert.Equal("12 AB 34 CD", VersionHelper.getDeviceSerialStringDisplay(copy));
 

@@ -124,7 +124,8 @@ namespace BrameLix.messagefactory
 
 
 		/// <summary>
-		/// Publishes DefaultValue under default, then every entry of Defaults.
+		/// Publishes DefaultValue under default, then every entry of Defaults, whose own default
+		/// takes its place, as in setDefaultValues.
 		/// </summary>
 		public override DataInfoAttribute getReflectionInfoVariable()
 		{
@@ -137,7 +138,7 @@ namespace BrameLix.messagefactory
 			}
 			foreach (var item in Defaults)
 			{
-                retval.Defaults.Add(item.Key, item.Value);
+                retval.Defaults[item.Key] = item.Value;
 			}
 			
 			return retval;

@@ -121,11 +121,12 @@ namespace BrameLix.messagefactory
             attribute.Name = this.Name;
             attribute.Type = this.Type;
             attribute.Size = this.Size;
-            // DefaultValue is offered under the name "default", ahead of the named Defaults.
+            // DefaultValue is offered under the name "default", ahead of the named Defaults; an entry
+            // "default" of Defaults takes its place, as in setDefaultValues.
             if (this.DefaultValue != null)
                 attribute.Defaults.Add("default", this.DefaultValue);
             foreach (var def in this.Defaults)
-                attribute.Defaults.Add(def.Key, def.Value);
+                attribute.Defaults[def.Key] = def.Value;
             return attribute;
         }
 

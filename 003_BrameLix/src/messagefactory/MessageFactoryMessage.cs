@@ -906,7 +906,7 @@ namespace BrameLix.messagefactory
             {
                 throw new FileNotFoundException(zipPath);
             }
-            using (var fs = new FileStream(zipPath, FileMode.Open))
+            using (var fs = new FileStream(zipPath, FileMode.Open, FileAccess.Read))
             {
                 if (fs == null)
                 {

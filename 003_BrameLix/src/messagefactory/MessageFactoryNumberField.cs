@@ -246,7 +246,8 @@ namespace BrameLix.messagefactory
 		
 
 		/// <summary>
-		/// Publishes DefaultValue under default, followed by the Defaults entries. When both
+		/// Publishes DefaultValue under default, followed by the Defaults entries, whose own default
+		/// takes its place, as in setDefaultValues. When both
 		/// MinValue and MaxValue are set, the range constraint replaces any values constraint, so
 		/// at most one constraint is reported; a single bound on its own yields no range.
 		/// </summary>
@@ -261,7 +262,7 @@ namespace BrameLix.messagefactory
 			}
 			foreach (var item in Defaults)
 			{
-                retval.Defaults.Add(item.Key, item.Value);
+                retval.Defaults[item.Key] = item.Value;
 			}
 			if (Values!=null)
 			{

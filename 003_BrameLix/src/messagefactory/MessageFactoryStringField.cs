@@ -163,7 +163,8 @@ namespace BrameLix.messagefactory
             info.Type = this.Type;
             info.Size = this.Size;
 
-            // DefaultValue is listed first under the key default, followed by every named set.
+            // DefaultValue is listed first under the key default, followed by every named set; an entry
+            // default of Defaults takes its place, as in setDefaultValues.
             if (DefaultValue != null)
             {
                 info.Defaults.Add("default", DefaultValue);
@@ -171,7 +172,7 @@ namespace BrameLix.messagefactory
 
             foreach (KeyValuePair<string, string> d in Defaults)
             {
-                info.Defaults.Add(d.Key, d.Value);
+                info.Defaults[d.Key] = d.Value;
             }
 
             return info;

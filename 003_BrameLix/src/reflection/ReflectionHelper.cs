@@ -44,15 +44,15 @@ namespace BrameLix.reflection
         }
 
         /// <summary>
-        /// Finds every void method, public or not, static or instance, whose name starts with set
-        /// and ends with Values, and turns it into a default set name by dropping both affixes and
-        /// lowering the first letter: setFactoryValues gives factory, setDefaultValues gives
-        /// default. The order follows GetMethods, which does not promise any particular order.
+        /// Finds every void method without parameters, public or not, static or instance, whose
+        /// name starts with set and ends with Values, and turns it into a default set name by
+        /// dropping both affixes and lowering the first letter: setFactoryValues gives factory,
+        /// setDefaultValues gives default. The order follows GetMethods, which does not promise any particular order.
         /// </summary>
         public static String[] getDefaultNames(Object ana) // list of possible values
         {
             MethodInfo[] methods = ana.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance).Where(m =>
-            m.ReturnType == typeof(void) && m.Name.StartsWith("set") && m.Name.EndsWith("Values")).ToArray();
+            m.ReturnType == typeof(void) && m.GetParameters().Length == 0 && m.Name.StartsWith("set") && m.Name.EndsWith("Values")).ToArray();
 
             String[] result = new string[methods.Length];
 
@@ -232,7 +232,7 @@ namespace BrameLix.reflection
 
             // Properties go through the same steps as fields, so a described value may be declared
             // either way.
-            foreach (var property in type.GetProperties())
+            foreach (var property in type.GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {
                 Type fieldType = property.PropertyType;
 
@@ -344,12 +344,11 @@ namespace BrameLix.reflection
                 foreach (string defName in result.DefaultNames)
                 {
                     // Rebuilds the method name from the default name, which reverses
-                    // getDefaultNames: factory gives setFactoryValues. This lookup finds only
-                    // public instance methods. When it finds none, the ?. skips the call, and the
-                    // analysed values are whatever the constructor left.
+                    // getDefaultNames: factory gives setFactoryValues. This lookup finds the same
+                    // methods, public or not, static or instance, that getDefaultNames lists.
                     string methodName = "set" + defName.Substring(0, 1).ToUpper() + defName.Substring(1) + "Values";
                     Object analyseObject = Activator.CreateInstance(ana.GetType());
-                    analyseObject.GetType().GetMethod(methodName, BindingFlags.Public | BindingFlags.Instance)?.Invoke(analyseObject, null);
+                    analyseObject.GetType().GetMethod(methodName, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance)?.Invoke(analyseObject, null);
                     
                     // analyse yields the same dotted keys as the attribute dictionary, so each
                     // value is matched to its description by key. A value whose looked-up
@@ -475,8 +474,7 @@ namespace BrameLix.reflection
         /// <summary>
         /// Writes one name = value line per entry of analyse, each ended by a line feed. Strings
         /// are wrapped in double quotes without escaping, booleans are written true or false and
-        /// long values as digits. Only these three types produce lines, so values held in int
-        /// members are left out. import reads this format back.
+        /// long and int values as digits. import reads this format back.
         /// </summary>
         public static string export(Object data, string prefix = "") // exports object to a string in the "name = value" format
         {
@@ -486,7 +484,7 @@ namespace BrameLix.reflection
             {
                 if (kvp.Value is string) builder.Append(kvp.Key + " = \"" + kvp.Value.ToString() + "\"\n");
                 if (kvp.Value is Boolean) builder.Append(kvp.Key + " = " + ((bool)kvp.Value ? "true" : "false") + "\n");
-                if (kvp.Value is long) builder.Append(kvp.Key + " = " + ((long)kvp.Value).ToString() + "\n");
+                if (kvp.Value is long || kvp.Value is int) builder.Append(kvp.Key + " = " + kvp.Value.ToString() + "\n");
             }
 
             return builder.ToString();
@@ -494,9 +492,8 @@ namespace BrameLix.reflection
 
         /// <summary>
         /// Writes the numeric form of the values: booleans as 1 or 0 when convertBool is set, and
-        /// long values as digits. Strings produce no line, and neither do int members, since only
-        /// long values pass the second check. With convertBool false, booleans are left out as
-        /// well.
+        /// long and int values as digits. Strings produce no line. With convertBool false, booleans
+        /// are left out as well.
         /// </summary>
         public static string exportLong(Object data, bool convertBool = true, string prefix = "") // exports object to a string with longs
         {
@@ -505,7 +502,7 @@ namespace BrameLix.reflection
             foreach (var kvp in analyse(data, prefix))
             {
                 if ((kvp.Value is bool) & convertBool) builder.Append(kvp.Key + " = " + ((bool)kvp.Value ? "1" : "0") + "\n");
-                if (kvp.Value is long) builder.Append(kvp.Key + " = " + ((long)kvp.Value).ToString() + "\n");
+                if (kvp.Value is long || kvp.Value is int) builder.Append(kvp.Key + " = " + kvp.Value.ToString() + "\n");
             }
 
             return builder.ToString();
@@ -618,11 +615,15 @@ namespace BrameLix.reflection
                     }
                     else
                     {
-                        // Any other text must be an integer. Convert.ToInt64 throws on anything
-                        // else, the exception is not caught, and import stops with the values of
-                        // earlier lines already written to data. The parsed long goes to the long
-                        // overload, which narrows it when the target is an int.
-                        long iValue = Convert.ToInt64(value);
+                        // Any other text must be an integer; a line that is none puts its name in
+                        // Errors. The parsed long goes to the long overload, which narrows it when
+                        // the target is an int.
+                        long iValue;
+                        if (!long.TryParse(value, out iValue))
+                        {
+                            result.Errors.Add(attributeName);
+                            continue;
+                        }
 
                         var numResult = setAttribute(data, attributeName, iValue);
                         if (numResult.Success)
@@ -648,15 +649,14 @@ namespace BrameLix.reflection
                 {
                     // The defaults object is a fresh instance of data's runtime type on which
                     // setDefaultValues has run, so that type needs a parameterless constructor.
-                    // Every exception here is swallowed. If CreateInstance itself fails, defaults
-                    // stays null and the step below is skipped.
+                    // Every exception here is swallowed, and defaults is then null, so the step
+                    // below is skipped.
                     defaults = Activator.CreateInstance(data.GetType());
 
                     if (defaults != null)
                     {
-                        // GetMethod given only a name finds a public method, static or instance. A
-                        // non-public setDefaultValues is not found.
-                        var method = defaults.GetType().GetMethod("setDefaultValues");
+                        // Found public or not, static or instance, as getDefaultNames lists it.
+                        var method = defaults.GetType().GetMethod("setDefaultValues", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance);
 
                         if (method != null)
                         {
@@ -670,6 +670,7 @@ namespace BrameLix.reflection
                 }
                 catch
                 {
+                    defaults = null;
                 }
             }
 
@@ -820,7 +821,7 @@ namespace BrameLix.reflection
 
             // Properties follow the same steps as fields. Each property's getter is run, so a
             // getter that throws stops the whole walk.
-            foreach (var property in type.GetProperties())
+            foreach (var property in type.GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {
                 Type fieldType = property.PropertyType;
 

@@ -368,7 +368,7 @@ namespace BrameLix.message.standard
             hashCode = hashCode * -1521134295 + this.bootloader_major.GetHashCode();
             hashCode = hashCode * -1521134295 + this.bootloader_minor.GetHashCode();
             hashCode = hashCode * -1521134295 + this.serialnumber.GetHashCode();
-            hashCode = hashCode * -1521134295 + EqualityComparer<int[]>.Default.GetHashCode(this.options);
+            hashCode = hashCode * -1521134295 + this.options.Take(8).Aggregate(17, (hash, option) => hash * 31 + option);
             hashCode = hashCode * -1521134295 + this.major.GetHashCode();
             hashCode = hashCode * -1521134295 + this.minor.GetHashCode();
             hashCode = hashCode * -1521134295 + this.patch.GetHashCode();

@@ -247,7 +247,7 @@ namespace BrameLix.messagedata.standard
             hashCode = hashCode * -1521134295 + bootloader_major.GetHashCode();
             hashCode = hashCode * -1521134295 + bootloader_minor.GetHashCode();
             hashCode = hashCode * -1521134295 + serialnumber.GetHashCode();
-            hashCode = hashCode * -1521134295 + EqualityComparer<int[]>.Default.GetHashCode(options);
+            hashCode = hashCode * -1521134295 + options.Take(8).Aggregate(17, (hash, option) => hash * 31 + option);
             hashCode = hashCode * -1521134295 + major.GetHashCode();
             hashCode = hashCode * -1521134295 + minor.GetHashCode();
             hashCode = hashCode * -1521134295 + patch.GetHashCode();
