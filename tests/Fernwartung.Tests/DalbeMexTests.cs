@@ -71,9 +71,11 @@ namespace Fernwartung.Tests
                 var writer = new CSVWriter(dir.File("a.csv"));
                 writer.writeHeader(new[] { "a", "b" });
                 writer.writeRecord(new[] { "1", "2" });
+                writer.writeRecord(new[] { "x,\"y\"", "3" });
                 Assert.Throws<FormatException>(() => writer.writeRecord(new[] { "1" }));
                 writer.close();
-                Assert.Equal(1, writer.RecordsWritten);
+                Assert.Equal(2, writer.RecordsWritten);
+                Assert.Equal("\"x,\"\"y\"\"\",3", File.ReadAllLines(dir.File("a.csv"))[2]);
 
                 var reader = new CSVReader(dir.File("a.csv"));
                 string[] header = null;
@@ -82,7 +84,7 @@ namespace Fernwartung.Tests
                 reader.LineRead += l => lines.Add(l);
                 reader.read();
                 Assert.Equal(new[] { "a", "b" }, header);
-                Assert.Equal(new[] { "1", "2" }, lines.Single());
+                Assert.Equal(new[] { "1", "2" }, lines.First());
             }
         }
 

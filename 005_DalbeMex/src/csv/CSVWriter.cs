@@ -65,11 +65,11 @@ namespace DalbeMex.csv
 
         private string escapeCellData(string cellData)
         {
-            // Only commas trigger quoting, and the separator written is always a comma; a null
-            // cell throws.
+            // Only commas trigger quoting, and the separator written is always a comma; quotes
+            // inside a quoted cell are doubled. A null cell throws.
             if (cellData.Contains(","))
             {
-                return string.Format("\"{0}\"", cellData);
+                return string.Format("\"{0}\"", cellData.Replace("\"", "\"\""));
             }
             return cellData;
         }

@@ -138,14 +138,14 @@ namespace DalbeMex.file
         {
             // Deletes every existing subkey under the path first, so sections no longer present
             // are removed; values stored directly on the root key are left alone.
-            var rootkey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(regpath);
+            using var rootkey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(regpath);
             foreach (string subkey in rootkey.GetSubKeyNames())
             {
                 rootkey.DeleteSubKeyTree(subkey);
             }
             foreach (Section s in Sections.Values)
             {
-                var key = rootkey.CreateSubKey(s.Name);
+                using var key = rootkey.CreateSubKey(s.Name);
 
                 foreach (KeyValuePair<string, string> kv in s.Values)
                 {
@@ -212,11 +212,11 @@ namespace DalbeMex.file
             // Creates the path if it is missing, giving an empty result instead of an error. Each
             // subkey becomes a section and replaces any section of the same name already loaded;
             // values on the root key are ignored.
-            var rootkey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(regpath);
+            using var rootkey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(regpath);
             foreach (string subkey in rootkey.GetSubKeyNames())
             {
                 Section s = this.addSection(subkey);
-                var key = rootkey.CreateSubKey(subkey);
+                using var key = rootkey.CreateSubKey(subkey);
 
                 foreach (string valuename in key.GetValueNames())
                 {

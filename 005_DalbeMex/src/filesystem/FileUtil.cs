@@ -36,11 +36,12 @@ namespace DalbeMex.filesystem
             }
             catch (Exception)
             {
+                string temp = null;
                 try
                 {
                     // Path.GetTempFileName already creates an empty file, so the copy must be
                     // allowed to overwrite it.
-                    var temp = Path.GetTempFileName();
+                    temp = Path.GetTempFileName();
                     File.Copy(path, temp, true);
 
                     using (var reader = new StreamReader(temp, Encoding.UTF8))
@@ -54,6 +55,7 @@ namespace DalbeMex.filesystem
                 }
                 catch (Exception e)
                 {
+                    if (temp != null) Remover.deleteFile(temp);
                     throw new Exception("Error opening file for copy: '" + path + "'", e);
                 }
             }
@@ -117,9 +119,10 @@ namespace DalbeMex.filesystem
             }
             catch (Exception)
             {
+                string temp = null;
                 try
                 {
-                    var temp = Path.GetTempFileName();
+                    temp = Path.GetTempFileName();
                     File.Copy(filename, temp, true);
 
                     using (var fs = new FileStream(temp, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
@@ -134,6 +137,7 @@ namespace DalbeMex.filesystem
                 }
                 catch (Exception e)
                 {
+                    if (temp != null) Remover.deleteFile(temp);
                     throw new Exception("Error opening file for copy: '" + filename + "'", e);
                 }
             }

@@ -46,7 +46,7 @@ namespace DalbeMex.filesystem
         public bool loadNativeDLL(string dllName, Assembly assembly, string resourceName, string tempFoldername)
         {
             /* Extract the file as a stream */
-            var stream = ResourceUtil.getStreamResource(assembly, resourceName);
+            using var stream = ResourceUtil.getStreamResource(assembly, resourceName);
 
             return loadNativeDLL(dllName, stream, tempFoldername);
         }

@@ -63,7 +63,7 @@ namespace DalbeMex.filesystem
 
         public static void cleanupDirectory()
         {
-            createTemporaryDirectory(true);
+            temporaryDirectory = createTemporaryDirectory(true);
         }
 
         public static string getSystemTempPath(string subdir="")

@@ -74,7 +74,7 @@ namespace DalbeMex.settings
             {
                 // regPath plus key names the same place as a subkey of reg, since reg was created
                 // from regPath.
-                var u = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(regPath + "\\" + key);
+                using var u = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(regPath + "\\" + key);
                 foreach (KeyValuePair<string, string> pair in values)
                 {
                     u.SetValue(pair.Key, pair.Value);
@@ -143,7 +143,7 @@ namespace DalbeMex.settings
         public static Dictionary<string, string> get(string key)
         {
             Dictionary<string, string> ret = new Dictionary<string, string>();
-            var u = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(regPath + "\\" + key);
+            using var u = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(regPath + "\\" + key);
             if (u != null)
             {
                 foreach (string valueName in u.GetValueNames())

@@ -31,7 +31,7 @@ namespace DalbeMex.system
                 try
                 {
                     // Open the registry subkey
-                    RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion");
+                    using RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion");
 
                     // Fetch product name
                     productName = (string)registryKey.GetValue("ProductName");
@@ -58,7 +58,7 @@ namespace DalbeMex.system
                 try
                 {
                     // Open the appropriate registry key
-                    RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(@"Hardware\Description\System\CentralProcessor\0", RegistryKeyPermissionCheck.ReadSubTree);
+                    using RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(@"Hardware\Description\System\CentralProcessor\0", RegistryKeyPermissionCheck.ReadSubTree);
 
                     // Check if the key and value exist
                     if (registryKey != null && registryKey.GetValue("ProcessorNameString") != null)
