@@ -128,6 +128,9 @@ namespace DalroFen.component
 
 		private void OnDropCancel(object sender, RoutedEventArgs e)
 		{
+			// Cancel puts the shown date back first, so closing the popup commits nothing.
+			if (sender == this.datetimeControl.btnCancel)
+				this.datetimeControl.dateControl.SelectedDate = selectedDate;
 			this.popup.IsOpen = false;
 		}
 

@@ -24,6 +24,7 @@ namespace DalroFen.component
         private bool isHighlighted;
         private bool isButtonEnabled = true;
         private Image image;
+        private ImageSource source;
 
         public event EventHandler<EventArgs> Click;
 
@@ -156,7 +157,9 @@ namespace DalroFen.component
 
         internal void OnMouseUp(object sender, MouseButtonEventArgs e)
         {
-            if (isButtonEnabled)
+            // A press that began before the button was disabled still ends here, so capture is
+            // released; disabling cleared isHighlighted, so no Click follows.
+            if (isButtonEnabled || isPressed)
             {
                 this.ReleaseMouseCapture();
                 // Click fires only if the pointer is still highlighted on release, so dragging off
@@ -205,7 +208,7 @@ namespace DalroFen.component
             }
             set
             {
-                image.Source = value;
+                image.Source = source = value;
 
                 // The bitmap is cached only if HitTestOnlyOpaque is already on. Otherwise
                 // hitTestOpaque builds it lazily on first use.
@@ -213,7 +216,7 @@ namespace DalroFen.component
                 {
                     if (value is BitmapSource)
                     {
-                        this.hitTestBitmapSource = (BitmapSource)value;
+                        this.hitTestBitmapSource = new FormatConvertedBitmap((BitmapSource)value, PixelFormats.Bgra32, null, 0);
                     }
                     else if (value is DrawingImage)
                     {
@@ -495,12 +498,12 @@ namespace DalroFen.component
         private static void OnHighlightModeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ImageButton button = (ImageButton)d;
-            // USE_BACKGROUND removes the shader from the border only. The image keeps its own copy
-            // of the effect assigned in the constructor.
+            // USE_BACKGROUND removes the shader from the image, which carries it since the
+            // constructor.
             if (button.HighlightMode == Mode.USE_BACKGROUND)
-                button.Effect = null;
+                button.image.Effect = null;
             else
-                button.Effect = button.effect;
+                button.image.Effect = button.effect;
         }
 
         /// <summary>
@@ -676,10 +679,10 @@ namespace DalroFen.component
             else
             {
                 ImageSource imageSrc = getImage(imageID);
-                // With no default image, the image source stays whatever the last state set,
-                // unless Source is set again.
+                // With no default image, the image set through Source is shown again.
                 if (imageSrc == null)
                 {
+                    this.image.Source = source;
                     if (this.BackgroundDefault != null)
                         base.Background = this.BackgroundDefault;
                     this.effect.Brightness = 1D;
@@ -719,13 +722,13 @@ namespace DalroFen.component
         protected bool hitTestOpaque(int xx, int yy)
         {
             // Falls back to the current Source when the Source setter ran before HitTestOnlyOpaque
-            // was set and cached nothing. Any source other than a BitmapSource or DrawingImage
-            // throws, including a null Source.
+            // was set and cached nothing. Any source other than a BitmapSource or DrawingImage,
+            // including a null Source, is no hit.
             if (hitTestBitmapSource == null)
             {
                 if (Source is BitmapSource)
                 {
-                    this.hitTestBitmapSource = (BitmapSource)Source;
+                    this.hitTestBitmapSource = new FormatConvertedBitmap((BitmapSource)Source, PixelFormats.Bgra32, null, 0);
                 }
                 else if (Source is DrawingImage)
                 {
@@ -733,7 +736,7 @@ namespace DalroFen.component
                 }
                 else
                 {
-                    throw new Exception("Unknown image source type!");
+                    return false;
                 }
             }
 
@@ -746,8 +749,8 @@ namespace DalroFen.component
             // ActualWidth or ActualHeight.
             if (px < 0 || px >= hitTestBitmapSource.PixelWidth || py < 0 || py >= hitTestBitmapSource.PixelHeight)
                 return false;
-            // Four bytes read in one row of stride 4. Byte 3 is taken as alpha, which assumes a
-            // 32-bit format with alpha last.
+            // Four bytes read in one row of stride 4. Byte 3 is alpha, since a bitmap Source is
+            // converted to Bgra32 when it is cached.
             byte[] result = new byte[4];
             hitTestBitmapSource.CopyPixels(new Int32Rect(px, py, 1, 1), result, 4, 0);
             // Alpha below 10 out of 255 counts as transparent, so nearly invisible edge pixels do

@@ -21,7 +21,8 @@ namespace DalroFen.component
         public ScrollingLabel()
         {
             this.ClipToBounds = true;
-            // Font size starts at 0, so FontSize must be set before any text is visible.
+            // FormattedText needs a font size above 0, so it starts at the system's message font size.
+            this.FontSize = SystemFonts.MessageFontSize;
             this.Text = "";
             this.Font = new FontFamily("Segoe UI");
 
@@ -54,7 +55,7 @@ namespace DalroFen.component
                 FormattedText formattedText = new FormattedText(Text, CultureInfo.CurrentCulture, System.Windows.FlowDirection.LeftToRight, typeFace, FontSize, Foreground);
 
                 // Scrolling runs only when the text is wider than the control. Otherwise the timer
-                // stops, but offset keeps its last value.
+                // stops and the text is drawn from the left edge.
                 if (formattedText.Width > this.ActualWidth)
                 {
                     // d is the overflow in pixels. The text travels from +ScrollOverhang to
@@ -93,6 +94,7 @@ namespace DalroFen.component
                 else
                 {
                     scrollUpdateTimer.Stop();
+                    offset = 0;
                 }
                 drawingContext.DrawText(formattedText, new Point(this.offset, 0));
             }

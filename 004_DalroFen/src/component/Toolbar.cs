@@ -69,7 +69,7 @@ namespace DalroFen.component
         /// </summary>
         protected override void OnRender(DrawingContext drawingContext)
         {
-            drawingContext.DrawRectangle(bgBrush, null, new Rect(0, 0, this.Width, IMAGE_HEIGHT));
+            drawingContext.DrawRectangle(bgBrush, null, new Rect(0, 0, this.ActualWidth, IMAGE_HEIGHT));
 
             ClippingBorder rect_highlight = null;
             Item item_highlight = null;

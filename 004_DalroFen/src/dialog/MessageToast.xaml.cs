@@ -46,10 +46,15 @@ namespace DalroFen.dialog
         /// </summary>
         private void OnActivated(object sender, EventArgs e)
         {
-            ScaleTransform tf = new ScaleTransform(VALLATECControlManager.SCALE, VALLATECControlManager.SCALE, 0, 0);
-            root.RenderTransform = tf;
-            Width = ActualWidth * VALLATECControlManager.SCALE;
-            Height = ActualHeight * VALLATECControlManager.SCALE;
+            // The size grows by the scale only once; later calls, such as the owner moving, only
+            // place the toast again.
+            if (!(root.RenderTransform is ScaleTransform))
+            {
+                ScaleTransform tf = new ScaleTransform(VALLATECControlManager.SCALE, VALLATECControlManager.SCALE, 0, 0);
+                root.RenderTransform = tf;
+                Width = ActualWidth * VALLATECControlManager.SCALE;
+                Height = ActualHeight * VALLATECControlManager.SCALE;
+            }
             UpdateLayout();
             if (Owner != null)
             {

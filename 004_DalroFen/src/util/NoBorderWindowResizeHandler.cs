@@ -321,13 +321,13 @@ public class NoBorderWindowResizeHandler {
 
                 if (window.Content is ClippingBorder) {
                     var b = window.Content as ClippingBorder;
-                    // Only the corner radii are restored here, so the border thicknesses keep
-                    // their maximized values.
                     b.CornerRadius = orgBorderRadius1;
+                    b.BorderThickness = orgBorderThickness1;
 
                     var b1 = b.Child as ClippingBorder;
                     if (b1 != null) {
                         b1.CornerRadius = orgBorderRadius2;
+                        b1.BorderThickness = orgBorderThickness2;
                     }
                 }
                 if (positionSaver != null) { positionSaver.CustomMaximized = false; }

@@ -53,11 +53,10 @@ public class SoftKeyboard
     /// <summary>
     /// Hide onscreen keyboard
     /// </summary>
-    public void HideTouchKeyboard()
+    public void HideTouchKeyboard(bool force = false)
     {
-        // Closing is skipped on machines without touch input, so a keyboard opened with force=true
-        // is not closed here.
-        if (!hasTouchScreen) return;
+        // Without a touch screen the keyboard only closes when force is true, as it opens.
+        if (!hasTouchScreen && !force) return;
 
         IntPtr HWND_DESKTOP = new IntPtr(0);
         IntPtr closeCommand = new IntPtr(SC_CLOSE);

@@ -394,11 +394,13 @@ namespace DalroFen.util
             IntPtr ptr = Marshal.AllocHGlobal(height * stride);
             bitmapSource.CopyPixels(new System.Windows.Int32Rect(0, 0, width, height), ptr, height * stride, stride);
 
-            // The Bitmap wraps the unmanaged block at ptr without copying it, so that block has to
-            // stay allocated for as long as the bitmap is used. Pixels are read as 32bpp
-            // premultiplied ARGB whatever the source format is, so only a Pbgra32 source keeps its
-            // colours and layout.
-            var bitmap = new System.Drawing.Bitmap(width, height, stride, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, ptr);
+            // The Bitmap wraps the unmanaged block at ptr without copying it, so a copy is returned
+            // and the block freed. Pixels are read as 32bpp premultiplied ARGB whatever the source
+            // format is, so only a Pbgra32 source keeps its colours and layout.
+            Bitmap bitmap;
+            using (var wrapped = new System.Drawing.Bitmap(width, height, stride, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, ptr))
+                bitmap = new Bitmap(wrapped);
+            Marshal.FreeHGlobal(ptr);
             return bitmap;
         }
 
@@ -478,9 +480,8 @@ namespace DalroFen.util
             // directly. The size is truncated, so a width of 100.7 gives 100 pixels.
             RenderTargetBitmap rtb = new RenderTargetBitmap((int)element.ActualWidth, (int)element.ActualHeight, 96, 96, PixelFormats.Default);
             rtb.Render(element);
-            // A position to the right of or below the rendered area returns false with all
-            // channels zero.
-            if (p.X < rtb.PixelWidth && p.Y < rtb.PixelHeight)
+            // A position outside the rendered area returns false with all channels zero.
+            if (p.X >= 0 && p.Y >= 0 && p.X < rtb.PixelWidth && p.Y < rtb.PixelHeight)
             {
                 var crop = new CroppedBitmap(rtb, new System.Windows.Int32Rect((int)p.X, (int)p.Y, 1, 1));
                 var pixel = new byte[4];
@@ -593,14 +594,26 @@ namespace DalroFen.util
             }
         }
 
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         public static BitmapSource bitmap2bitmapSource(Bitmap source)
         {
-            // Int32Rect.Empty converts the whole bitmap.
-            return Imaging.CreateBitmapSourceFromHBitmap(
-                                 source.GetHbitmap(),
+            // Int32Rect.Empty converts the whole bitmap. The copy is made, so the GDI bitmap is
+            // deleted afterwards.
+            IntPtr hBitmap = source.GetHbitmap();
+            try
+            {
+                return Imaging.CreateBitmapSourceFromHBitmap(
+                                 hBitmap,
                                  IntPtr.Zero,
                                  System.Windows.Int32Rect.Empty,
                                  BitmapSizeOptions.FromEmptyOptions());
+            }
+            finally
+            {
+                DeleteObject(hBitmap);
+            }
         }
 
         public static Bitmap bitmapSource2Bitmap(BitmapSource bitmapsource)
@@ -612,7 +625,10 @@ namespace DalroFen.util
                 BitmapEncoder enc = new PngBitmapEncoder();
                 enc.Frames.Add(BitmapFrame.Create(bitmapsource));
                 enc.Save(outStream);
-                bitmap = new Bitmap(outStream);
+                // A Bitmap read from a stream needs that stream for its whole life, so an
+                // independent copy is kept.
+                using (var decoded = new Bitmap(outStream))
+                    bitmap = new Bitmap(decoded);
             }
             return bitmap;
         }
@@ -738,10 +754,10 @@ namespace DalroFen.util
             Stream stream = null;
             try
             {
-                // Manifest resources are always read from the assembly that contains UITool;
-                // assemblyName only builds the name prefix. With "MyAsm" and "img/a.png" the name
-                // is "MyAsm.img.a.png". A missing resource gives a null stream, not an exception.
-                stream = typeof(UITool).Assembly.GetManifestResourceStream(assemblyName + "." + resourceName.Replace('/', '.'));
+                // Manifest resources are read from the assembly named assemblyName, which also
+                // builds the name prefix. With "MyAsm" and "img/a.png" the name is
+                // "MyAsm.img.a.png". A missing resource gives a null stream, not an exception.
+                stream = Assembly.Load(assemblyName).GetManifestResourceStream(assemblyName + "." + resourceName.Replace('/', '.'));
             }
             catch (Exception ex)
             {

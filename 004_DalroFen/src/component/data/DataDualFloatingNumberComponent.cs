@@ -93,6 +93,7 @@ namespace DalroFen.component.data
         public void updateValue()
         {
             this.numberBox1.updateValue();
+            this.numberBox2.updateValue();
         }
 
         public void updateVisibility()
