@@ -78,8 +78,8 @@ namespace ElreRex
                 client?.Close();
             }
             catch { }
-        
-	    var stopwatch = System.Diagnostics.Stopwatch.StartNew();
+
+            var stopwatch = System.Diagnostics.Stopwatch.StartNew();
             while (Connected)
             {
                 if (stopwatch.ElapsedMilliseconds > 1000)
@@ -94,9 +94,6 @@ namespace ElreRex
 
         public async Task threadProc()
         {
-            // Always true, so the first CONNECTED, CHANNELID NOT FOUND or REJECTED line ends the
-            // read loop after it is handled.
-            bool notifyDisconnectedOnce = true;
             try
             {
                 if (Thread.CurrentThread.Name == null)
@@ -116,6 +113,8 @@ namespace ElreRex
                 sendLine("CHANNELID: " + ChannelID);
 
                 disconnect_tcpclient = false;
+                // The first CONNECTED, CHANNELID NOT FOUND or REJECTED line ends the read loop
+                // after it is handled.
                 while (!disconnect_tcpclient && !CancelToken.IsCancellationRequested)
                 {
                     var readLineTask = reader.ReadLineAsync();
@@ -140,21 +139,21 @@ namespace ElreRex
                             // ChannelConnectionHandler runs on this thread after the line is read;
                             // handlers take over Stream, since the loop stops reading right after.
                             TransportServerClient.fireChannelConnectionHandler(new TransportServerClient.ChannelHandlerEventArgs(this));
-                            disconnect_tcpclient |= notifyDisconnectedOnce;
+                            disconnect_tcpclient = true;
                         }
                         else if (line == "CHANNELID NOT FOUND")
                         {
                             Log.logInfo("Channel " + ChannelID + ": Channel id not found");
                             ConnectionChanged?.Invoke(this, new ConnectionChangedEventArg(ConnectionState.DISCONNECTED_ERROR));
                             TransportServerClient.fireChannelConnectionChanged(new TransportServerClient.ChannelConnectionChangedEventArgs(ChannelName, TransportServerClient.ChannelConnectionState.ERROR,this));
-                            disconnect_tcpclient |= notifyDisconnectedOnce;
+                            disconnect_tcpclient = true;
                         }
                         else if (line == "REJECTED") 
                         {
                             Log.logInfo("Channel " + ChannelID + ": Rejected");
                             ConnectionChanged?.Invoke(this, new ConnectionChangedEventArg(ConnectionState.REJECTED));
                             TransportServerClient.fireChannelConnectionChanged(new TransportServerClient.ChannelConnectionChangedEventArgs(ChannelName, TransportServerClient.ChannelConnectionState.REJECTED,this));
-                            disconnect_tcpclient |= notifyDisconnectedOnce;
+                            disconnect_tcpclient = true;
                         }
                     }
                 }

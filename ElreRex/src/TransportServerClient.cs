@@ -225,9 +225,9 @@ namespace ElreRex
                     var readLineTask = reader.ReadLineAsync();
                     // A fresh delay is started for every line, so any traffic at all, including
                     // PING, resets the 150 second window.
-                    Task keepAlive = Task.Delay(inactivityTimeout, cancelToken.Token);
+                    Task inactivity = Task.Delay(inactivityTimeout, cancelToken.Token);
 
-                    var completedTask = await Task.WhenAny(readLineTask, keepAlive);
+                    var completedTask = await Task.WhenAny(readLineTask, inactivity);
                     if (completedTask!= readLineTask)
                     {
                         Log.logInfo("Client: connection inactive, assuming server is gone");

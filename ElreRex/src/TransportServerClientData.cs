@@ -27,9 +27,8 @@ namespace ElreRex
                     OSName = (string)localKey.GetValue("ProductName");
             }
             catch { }
-            ObservableDictionary<string, string> info = new ObservableDictionary<string,string>();
-            Info = info;
-            info.Changed += this.OnApplicationDataChanged;
+            Info = new ObservableDictionary<string, string>();
+            Info.Changed += this.OnApplicationDataChanged;
         }
 
         /// <summary>
@@ -42,15 +41,15 @@ namespace ElreRex
             {
                 if (e.EventType == ObservableDictionaryEventType.ADDED)
                 {
-                    ApplicationDataChanged(this, new System.Collections.Generic.KeyValuePair<string, string>(e.Key, e.Value));
+                    ApplicationDataChanged(this, new KeyValuePair<string, string>(e.Key, e.Value));
                 }
                 if (e.EventType == ObservableDictionaryEventType.REMOVED)
                 {
-                    ApplicationDataChanged(this, new System.Collections.Generic.KeyValuePair<string, string>(e.Key, null));
+                    ApplicationDataChanged(this, new KeyValuePair<string, string>(e.Key, null));
                 }
                 if (e.EventType == ObservableDictionaryEventType.CHANGED)
                 {
-                    ApplicationDataChanged(this, new System.Collections.Generic.KeyValuePair<string, string>(e.Key, e.Value));
+                    ApplicationDataChanged(this, new KeyValuePair<string, string>(e.Key, e.Value));
                 }
             }
         }
