@@ -65,7 +65,7 @@ namespace Fernwartung_Client
                             continue;
                         try
                         {
-                            if (message.MessageID == 150)
+                            if (message.MessageID == FileTransferDriveMessage.GET_DRIVE_INFO)
                             {
                                 bool nativeIcons = false;
                                 List<Drive> drives = DriveInformation.getInfo(nativeIcons);
@@ -107,57 +107,53 @@ namespace Fernwartung_Client
 
                                 GetDriveListResponse response = new GetDriveListResponse(drives);
                                 var payload = Encoding.UTF8.GetBytes(Newtonsoft.Json.JsonConvert.SerializeObject(response));
-                                this.controlConnection.sendMessage(150, payload);
-
-                                path = null;
-                                icon = null;
+                                this.controlConnection.sendMessage(FileTransferDriveMessage.GET_DRIVE_INFO, payload);
                             }
-                            else if (message.MessageID == 151)
+                            else if (message.MessageID == FileTransferStructureMessage.GET_DIRECTORY_STRUCTURE)
                             {
                                 GetDirectoryStructureCommand request = Newtonsoft.Json.JsonConvert.DeserializeObject<GetDirectoryStructureCommand>(Encoding.UTF8.GetString(message.Data));
                                 this.getDirectoryStructure(request.Path);
                             }
-                            else if (message.MessageID == 152)
+                            else if (message.MessageID == FileTransferContentMessage.GET_DIRECTORY_CONTENT)
                             {
                                 GetDirectoryContentCommand request = Newtonsoft.Json.JsonConvert.DeserializeObject<GetDirectoryContentCommand>(Encoding.UTF8.GetString(message.Data));
                                 this.getDirectoryContent(request.Path);
                             }
-                            else if (message.MessageID == 153)
+                            else if (message.MessageID == FileTransferMessage.CREATE_FOLDER)
                             {
                                 CreateFolderCommand request = Newtonsoft.Json.JsonConvert.DeserializeObject<CreateFolderCommand>(Encoding.UTF8.GetString(message.Data));
                                 this.createFolder(request.Path, request.ID);
                             }
-                            else if (message.MessageID == 154)
+                            else if (message.MessageID == FileTransferMessage.DELETE_FILE_OR_FOLDER)
                             {
                                 DeleteFileOrFolderCommand request = Newtonsoft.Json.JsonConvert.DeserializeObject<DeleteFileOrFolderCommand>(Encoding.UTF8.GetString(message.Data));
                                 this.deleteFileOrFolder(request.Path, request.ID);
                             }
-                            else if (message.MessageID == 155)
+                            else if (message.MessageID == FileTransferMessage.RENAME_FILE_OR_FOLDER)
                             {
                                 RenameFileOrFolderCommand request = Newtonsoft.Json.JsonConvert.DeserializeObject<RenameFileOrFolderCommand>(Encoding.UTF8.GetString(message.Data));
                                 this.renameFileOrFolder(request.PathFrom, request.PathTo, request.ID);
                             }
-                            else if (message.MessageID == 160)
+                            else if (message.MessageID == FileTransferDownloadMessage.GET_FILE)
                             {
                                 FileDowloadCommand request = Newtonsoft.Json.JsonConvert.DeserializeObject<FileDowloadCommand>(Encoding.UTF8.GetString(message.Data));
                                 this.downloadFile(request);
                             }
-                            else if (message.MessageID == 161)
+                            else if (message.MessageID == FileTransferUploadMessage.PUT_FILE_INIT)
                             {
                                 FileUploadInitCommand request = Newtonsoft.Json.JsonConvert.DeserializeObject<FileUploadInitCommand>(Encoding.UTF8.GetString(message.Data));
                                 this.uploadFileInit(request);
                             }
-                            else if (message.MessageID == 162)
+                            else if (message.MessageID == FileTransferUploadMessage.PUT_FILE)
                             {
                                 FileTransferUploadMessage upload = new FileTransferUploadMessage();
                                 upload.fromBuffer(message.Data, 0);
 
                                 byte[] payloadData = null;
-                                if (message.Data.Length > 42) //42 data bytes + payload
-                                    payloadData = message.Data.Skip(42).ToArray();
+                                if (message.Data.Length > FileTransferUploadMessage.SIZE) //data bytes + payload
+                                    payloadData = message.Data.Skip(FileTransferUploadMessage.SIZE).ToArray();
 
                                 this.uploadFile(upload, payloadData);
-                                payloadData = null;
                             }
                         }
                         catch (Exception ex)
@@ -209,7 +205,7 @@ namespace Fernwartung_Client
 
             byte[] payload = Encoding.UTF8.GetBytes(Newtonsoft.Json.JsonConvert.SerializeObject(response));
 
-            this.controlConnection.sendMessage(151, payload);
+            this.controlConnection.sendMessage(FileTransferStructureMessage.GET_DIRECTORY_STRUCTURE, payload);
         }
 
         private void getDirectoryContent(string path)
@@ -247,7 +243,7 @@ namespace Fernwartung_Client
 
             byte[] payload = Encoding.UTF8.GetBytes(Newtonsoft.Json.JsonConvert.SerializeObject(response));
 
-            this.controlConnection.sendMessage(152, payload);
+            this.controlConnection.sendMessage(FileTransferContentMessage.GET_DIRECTORY_CONTENT, payload);
         }
 
         private void createFolder(string path, string ID)
@@ -273,7 +269,7 @@ namespace Fernwartung_Client
 
             byte[] payload = Encoding.UTF8.GetBytes(Newtonsoft.Json.JsonConvert.SerializeObject(response));
 
-            this.controlConnection.sendMessage(153, payload);
+            this.controlConnection.sendMessage(FileTransferMessage.CREATE_FOLDER, payload);
         }
 
         private void deleteFileOrFolder(string path, string ID)
@@ -308,7 +304,7 @@ namespace Fernwartung_Client
 
             byte[] payload = Encoding.UTF8.GetBytes(Newtonsoft.Json.JsonConvert.SerializeObject(response));
 
-            this.controlConnection.sendMessage(154, payload);
+            this.controlConnection.sendMessage(FileTransferMessage.DELETE_FILE_OR_FOLDER, payload);
         }
 
         private void renameFileOrFolder(string pathFrom, string pathTo, string ID)
@@ -347,7 +343,7 @@ namespace Fernwartung_Client
 
             byte[] payload = Encoding.UTF8.GetBytes(Newtonsoft.Json.JsonConvert.SerializeObject(response));
 
-            this.controlConnection.sendMessage(155, payload);
+            this.controlConnection.sendMessage(FileTransferMessage.RENAME_FILE_OR_FOLDER, payload);
         }
 
         private void downloadFile(FileDowloadCommand request)
@@ -377,11 +373,11 @@ namespace Fernwartung_Client
                     Array.Copy(standardData, 0, transfer, 0, standardData.Length);
                     Array.Copy(data, 0, transfer, standardData.Length, data.Length);
 
-                    this.controlConnection.sendMessage((byte)160, transfer);
+                    this.controlConnection.sendMessage(FileTransferDownloadResponseMessage.GET_FILE, transfer);
                 }
                 else
                 {
-                    this.controlConnection.sendMessage((byte)160, message.getBuffer());
+                    this.controlConnection.sendMessage(FileTransferDownloadResponseMessage.GET_FILE, message.getBuffer());
                 }
             }
             else
@@ -389,7 +385,7 @@ namespace Fernwartung_Client
                 message.finished = -1;
                 STHLogging.Log.logError("Failed to read from the file " + path);
 
-                this.controlConnection.sendMessage((byte)160, message.getBuffer());
+                this.controlConnection.sendMessage(FileTransferDownloadResponseMessage.GET_FILE, message.getBuffer());
             }
         }
 
@@ -417,7 +413,7 @@ namespace Fernwartung_Client
 
             byte[] payload = Encoding.UTF8.GetBytes(Newtonsoft.Json.JsonConvert.SerializeObject(response));
 
-            this.controlConnection.sendMessage(161, payload);
+            this.controlConnection.sendMessage(FileTransferUploadResponseMessage.PUT_FILE_INIT, payload);
         }
 
         private void uploadFile(FileTransferUploadMessage upload, byte[] data)
@@ -456,7 +452,7 @@ namespace Fernwartung_Client
             response.Path = upload.ID;
             response.Success = success;
 
-            this.controlConnection.sendMessage(162, Encoding.UTF8.GetBytes(Newtonsoft.Json.JsonConvert.SerializeObject(response)));
+            this.controlConnection.sendMessage(FileTransferUploadResponseMessage.PUT_FILE, Encoding.UTF8.GetBytes(Newtonsoft.Json.JsonConvert.SerializeObject(response)));
         }
 
         private string convertPath(string path)
