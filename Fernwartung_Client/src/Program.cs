@@ -15,7 +15,6 @@ namespace Fernwartung_Client
     public class Program
     {
         [STAThread]
-        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
         public static void Main(string[] args)
         {
             AssemblyResolver.init();
@@ -41,7 +40,7 @@ namespace Fernwartung_Client
 
         public ProgramStartup()
         {
-            AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(UnhandledExceptionEvent);
+            AppDomain.CurrentDomain.UnhandledException += UnhandledExceptionEvent;
 
             RegistryStore.RegistryPath = "Software\\CysaLor\\" + ApplicationInfo.ApplicationName;
             RegistryStore.storeApplicationPath();
