@@ -170,14 +170,14 @@ namespace BrameLix.connection
                 try
                 {
                     int dataSize = data != null ? data.Length : 0;
-                    byte[] header = new byte[ProtocolV2 ? 7 : 5]; //   BB IDHD DD DD D C
-                    if (dataSize > (ProtocolV2 ? int.MaxValue : UInt16.MaxValue)) //65535
+                    byte[] header = new byte[ProtocolV2 ? Message.HEADERSIZE_V2 : Message.HEADERSIZE_V1]; //   BB IDHD DD DD D C
+                    if (dataSize > (ProtocolV2 ? Message.DATA_MAXSIZE_V2 : Message.DATA_MAXSIZE_V1))
                     {
                         throw new Exception(string.Format("Data size to big, extends {0}: {1}kb", ProtocolV2 ? "2gb" : "64kb", dataSize / 1024));
                     }
                     else
                     {
-                        header[0] = ProtocolV2 ? (byte)0xCD : (byte)0xCB;
+                        header[0] = ProtocolV2 ? Message.HEADERSYNC_V2 : Message.HEADERSYNC_V1;
                         header[1] = messageID;
                         if (ProtocolV2)
                         {
@@ -225,13 +225,13 @@ namespace BrameLix.connection
             {
                 try
                 {
-                    while (readByte() != (ProtocolV2 ? 0xCD : 0xCB))
+                    while (readByte() != (ProtocolV2 ? Message.HEADERSYNC_V2 : Message.HEADERSYNC_V1))
                     {
                         System.Threading.Thread.Sleep(10);
                     }
 
-                    byte[] message = new byte[ProtocolV2 ? 7 : 5];
-                    message[0] = ProtocolV2 ? (byte)0xCD : (byte)0xCB;
+                    byte[] message = new byte[ProtocolV2 ? Message.HEADERSIZE_V2 : Message.HEADERSIZE_V1];
+                    message[0] = ProtocolV2 ? Message.HEADERSYNC_V2 : Message.HEADERSYNC_V1;
 
                     for (int i = 1; i < message.Length; i++)
                     {
@@ -242,11 +242,11 @@ namespace BrameLix.connection
                     int nDataSize = 0;
                     if (ProtocolV2)
                     {
-                        nDataSize = (int)(message[5] << 24 | message[4] << 16 | message[3] << 8 | message[2]);
+                        nDataSize = message[5] << 24 | message[4] << 16 | message[3] << 8 | message[2];
                     }
                     else
                     {
-                        nDataSize = (int)(message[3] << 8 | message[2]);
+                        nDataSize = message[3] << 8 | message[2];
                     }
                     byte checksum = message[message.Length - 1];
                     message[message.Length - 1] = 0;
@@ -284,7 +284,7 @@ namespace BrameLix.connection
 
             if (inputBuffer.Count == 0)
             {
-                if (data == (ProtocolV2 ? 0xCD : 0xCB))
+                if (data == (ProtocolV2 ? Message.HEADERSYNC_V2 : Message.HEADERSYNC_V1))
                 {
                     inputBuffer.Add(data);
                 }
@@ -292,7 +292,7 @@ namespace BrameLix.connection
             else
             {
                 inputBuffer.Add(data);
-                if (inputBuffer.Count >= (ProtocolV2 ? 7 : 5))
+                if (inputBuffer.Count >= (ProtocolV2 ? Message.HEADERSIZE_V2 : Message.HEADERSIZE_V1))
                 {
                     int ndatalength = 0;
                     if (ProtocolV2)
@@ -301,20 +301,20 @@ namespace BrameLix.connection
                     }
                     else
                     {
-                        ndatalength = (UInt16)Convert.ToUInt16(inputBuffer[3].ToString("X2") + inputBuffer[2].ToString("X2"), 16);
+                        ndatalength = Convert.ToUInt16(inputBuffer[3].ToString("X2") + inputBuffer[2].ToString("X2"), 16);
                     }
 
-                    if (inputBuffer.Count >= (ProtocolV2 ? 7 : 5) + ndatalength)
+                    if (inputBuffer.Count >= (ProtocolV2 ? Message.HEADERSIZE_V2 : Message.HEADERSIZE_V1) + ndatalength)
                     {
-                        byte crc = inputBuffer[(ProtocolV2 ? 7 : 5) - 1];
-                        inputBuffer[(ProtocolV2 ? 7 : 5) - 1] = 0;
+                        byte crc = inputBuffer[(ProtocolV2 ? Message.HEADERSIZE_V2 : Message.HEADERSIZE_V1) - 1];
+                        inputBuffer[(ProtocolV2 ? Message.HEADERSIZE_V2 : Message.HEADERSIZE_V1) - 1] = 0;
 
                         IButtonCRC icrc = new IButtonCRC();
-                        icrc.update(inputBuffer.Take(ProtocolV2 ? 7 : 5).ToArray());
+                        icrc.update(inputBuffer.Take(ProtocolV2 ? Message.HEADERSIZE_V2 : Message.HEADERSIZE_V1).ToArray());
                         byte[] messageData = null;
                         if (ndatalength > 0)
                         {
-                            messageData = inputBuffer.Skip(ProtocolV2 ? 7 : 5).ToArray();
+                            messageData = inputBuffer.Skip(ProtocolV2 ? Message.HEADERSIZE_V2 : Message.HEADERSIZE_V1).ToArray();
                             icrc.update(messageData);
                         }
 

@@ -14,8 +14,8 @@ namespace BrameLix.message
 
         public const byte HEADERSYNC_V1 = 0xCB;
         public const byte HEADERSYNC_V2 = 0xCD;
-        public const byte HEADERSIZE_V1 = 5; // 2 sync + 1 messageid + 2 length
-        public const byte HEADERSIZE_V2 = 7; // 4 sync + 1 messageid + 2 length
+        public const byte HEADERSIZE_V1 = 5; // 1 sync + 1 messageid + 2 length + 1 crc
+        public const byte HEADERSIZE_V2 = 7; // 1 sync + 1 messageid + 4 length + 1 crc
         /// <summary>
         /// The V1 length field is two bytes, so a V1 payload is at most 65535 bytes.
         /// </summary>
