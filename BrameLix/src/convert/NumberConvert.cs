@@ -386,7 +386,7 @@ namespace BrameLix.convert
         public static byte[] toBufferUInt64(ulong value)
         {
             byte[] buffer = new byte[8];
-            UInt64 temp = (UInt64)value;
+            UInt64 temp = value;
             buffer[0] = ((byte)(temp));
             buffer[1] = ((byte)((temp & 0xFF00) >> 8));
             buffer[2] = ((byte)((temp & 0xFF0000) >> 16));
@@ -412,7 +412,7 @@ namespace BrameLix.convert
         public static byte[] toBufferInt64(Int64 value)
         {
             byte[] buffer = new byte[8];
-            Int64 temp = (Int64)value;
+            Int64 temp = value;
             buffer[0] = ((byte)(temp));
             buffer[1] = ((byte)((temp & 0xFF00) >> 8));
             buffer[2] = ((byte)((temp & 0xFF0000) >> 16));
@@ -515,9 +515,9 @@ namespace BrameLix.convert
             {
                 if (splitted.Contains("-"))
                 {
-                    string[] rangesplit12 = splitted.Split('-');
-                    long start = long.Parse(rangesplit12[0]);
-                    long end = long.Parse(rangesplit12[1]);
+                    string[] range = splitted.Split('-');
+                    long start = long.Parse(range[0]);
+                    long end = long.Parse(range[1]);
                     for (long a = start; a <= end; a++)
                     {
                         values.Add(a);
@@ -656,9 +656,9 @@ namespace BrameLix.convert
             if (variabletype == "int16")
                 return toBufferInt16((int)value);
             if (variabletype == "uint32")
-                return toBufferUInt32((int)value);
+                return toBufferUInt32(value);
             if (variabletype == "int32")
-                return toBufferInt32((int)value);
+                return toBufferInt32(value);
             return null;
         }
         #endregion

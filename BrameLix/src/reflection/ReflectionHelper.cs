@@ -147,13 +147,13 @@ namespace BrameLix.reflection
                         // though analyse still reports its value.
                         if (sconstants.ContainsKey("TYPE_" + field.Name))
                         {
-                            string type1 = sconstants["TYPE_" + field.Name];
+                            string typeName = sconstants["TYPE_" + field.Name];
                             DataInfoAttribute attribute = null;
 
                             // The switch compares the lowered type text, but the Type stored below
                             // keeps the constant's original spelling. Any text other than string
                             // or bool is treated as a number type.
-                            switch (type1.ToLower())
+                            switch (typeName.ToLower())
                             {
                                 case "string":
                                     // A string member without a SIZE_ constant leaves attribute
@@ -268,10 +268,10 @@ namespace BrameLix.reflection
                     // runtime type are described.
                     if (sconstants.ContainsKey("TYPE_" + property.Name))
                     {
-                        string type1 = sconstants["TYPE_" + property.Name];
+                        string typeName = sconstants["TYPE_" + property.Name];
                         DataInfoAttribute attribute = null;
 
-                        switch (type1.ToLower())
+                        switch (typeName.ToLower())
                         {
                             case "string":
                                 if (lconstants.ContainsKey("SIZE_" + property.Name))
@@ -793,7 +793,7 @@ namespace BrameLix.reflection
                                 var subArray = fieldArray.GetValue(i);
                                 // Concat followed by ToDictionary builds a new dictionary for
                                 // every element, and throws if a nested key already exists.
-                                result = result = result.Concat(analyse(subArray, prefix + "." + field.Name + "." + i)).ToDictionary(e => e.Key, e => e.Value);
+                                result = result.Concat(analyse(subArray, prefix + "." + field.Name + "." + i)).ToDictionary(e => e.Key, e => e.Value);
                             }
                         }
                     }
@@ -869,7 +869,7 @@ namespace BrameLix.reflection
                         for (int i = 0; i < fieldArray.Length; i++)
                         {
                             var subArray = fieldArray.GetValue(i);
-                            result = result = result.Concat(analyse(subArray, prefix + "." + property.Name + "." + i)).ToDictionary(e => e.Key, e => e.Value);
+                            result = result.Concat(analyse(subArray, prefix + "." + property.Name + "." + i)).ToDictionary(e => e.Key, e => e.Value);
                         }
                     }
                 }

@@ -22,16 +22,16 @@ namespace BrameLix.reflection
 
         public bool setAttribute(string attribute, long value)
         {
-            var res1 = ReflectionHelper.getAttributeLong(this.Data, attribute);
+            var current = ReflectionHelper.getAttributeLong(this.Data, attribute);
             // A null read means the attribute could not be read as a long, so no write is
             // attempted.
-            if (res1 == null) return false;
+            if (current == null) return false;
             // The write is skipped when the value is unchanged: current 5 and new 5 returns true
             // without calling setAttribute.
-            if (res1.Value == value) return true;
-            var res2 = ReflectionHelper.setAttribute(this.Data, attribute, value);
+            if (current.Value == value) return true;
+            var result = ReflectionHelper.setAttribute(this.Data, attribute, value);
             // True only when the helper reports OK with a member of the right type written.
-            return fireChange(res2, attribute, MessageDataChangedType.LONG, value);
+            return fireChange(result, attribute, MessageDataChangedType.LONG, value);
         }
 
         public long? getAttributeLong(string attribute)
@@ -41,11 +41,11 @@ namespace BrameLix.reflection
 
         public bool setAttribute(string attribute, bool value)
         {
-            var res1 = ReflectionHelper.getAttributeBool(this.Data, attribute);
-            if (res1 == null) return false;
-            if (res1.Value == value) return true;
-            var res2 = ReflectionHelper.setAttribute(this.Data, attribute, value);
-            return fireChange(res2, attribute, MessageDataChangedType.BOOL, value);
+            var current = ReflectionHelper.getAttributeBool(this.Data, attribute);
+            if (current == null) return false;
+            if (current.Value == value) return true;
+            var result = ReflectionHelper.setAttribute(this.Data, attribute, value);
+            return fireChange(result, attribute, MessageDataChangedType.BOOL, value);
         }
 
         public bool? getAttributeBool(string attribute)
@@ -55,12 +55,12 @@ namespace BrameLix.reflection
 
         public bool setAttribute(string attribute, string value)
         {
-            var res1 = ReflectionHelper.getAttributeString(this.Data, attribute);
-            if (res1 == null) return false;
+            var current = ReflectionHelper.getAttributeString(this.Data, attribute);
+            if (current == null) return false;
             // Strings compare by content with ==, so an equal string skips the write.
-            if (res1 == value) return true;
-            var res2 = ReflectionHelper.setAttribute(this.Data, attribute, value);
-            return fireChange(res2, attribute, MessageDataChangedType.STRING, value);
+            if (current == value) return true;
+            var result = ReflectionHelper.setAttribute(this.Data, attribute, value);
+            return fireChange(result, attribute, MessageDataChangedType.STRING, value);
         }
 
         public string getAttributeString(string attribute)
