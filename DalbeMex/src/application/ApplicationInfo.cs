@@ -87,10 +87,10 @@ namespace DalbeMex.application {
             var secondsSince1970 = BitConverter.ToInt32(buffer, offset + 8);
 
             var epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-            var licenseDate = epoch.AddSeconds(secondsSince1970);
+            var buildTime = epoch.AddSeconds(secondsSince1970);
             TimeZoneInfo targetZone = target ?? TimeZoneInfo.Local;
 
-            return TimeZoneInfo.ConvertTimeFromUtc(licenseDate, targetZone);
+            return TimeZoneInfo.ConvertTimeFromUtc(buildTime, targetZone);
         }
     }
 }

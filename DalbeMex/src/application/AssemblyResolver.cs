@@ -17,7 +17,7 @@ namespace DalbeMex.application {
             assemblyList = new Dictionary<string, Assembly>();
             addAssembly(Assembly.GetEntryAssembly());
             addAssembly(Assembly.GetExecutingAssembly());
-            AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(AssemblyResolveEvent);
+            AppDomain.CurrentDomain.AssemblyResolve += AssemblyResolveEvent;
         }
 
         public static void addAssembly(Assembly asm) {
@@ -55,11 +55,11 @@ namespace DalbeMex.application {
             var names = searchIn.GetManifestResourceNames();
             // Matches by suffix, so "lib.Foo.dll" is found for "Foo.dll", and the first match
             // wins.
-            var resouceKey = Array.Find(names, element => element.EndsWith(resourceName));
+            var resourceKey = Array.Find(names, element => element.EndsWith(resourceName));
 
-            if (resouceKey != null) {
+            if (resourceKey != null) {
 
-                using (var stream = searchIn.GetManifestResourceStream(resouceKey)) {
+                using (var stream = searchIn.GetManifestResourceStream(resourceKey)) {
                     byte[] assemblyData = new byte[stream.Length];
                     stream.Read(assemblyData, 0, assemblyData.Length);
 

@@ -158,7 +158,7 @@ namespace DalbeMex.file
 
             long address = StartAddress;
             int dataptr = 0;
-            int bytesperline = 0x10;
+            int bytesperline = MAX_BYTES_PER_LINE;
 
             int datatype = 0; //Data Record
             int totalbytes = hexData.Count;
@@ -231,7 +231,7 @@ namespace DalbeMex.file
                 {
                     byte value = Convert.ToByte(formated.Substring(i * 2, 2), 16);
 
-                    sum += (int)value;
+                    sum += value;
                 }
                 crc = (byte)(((((sum & 0xFF) ^ 0xFF) & 0xFF) + 1) & 0xFF);
             }

@@ -91,9 +91,9 @@ namespace DalbeMex.filesystem
             FileInfo[] files = dir.GetFiles();
             foreach (FileInfo file in files)
             {
-                string temppath = Path.Combine(destDirName, file.Name);
+                string destPath = Path.Combine(destDirName, file.Name);
                 // Existing files at the destination are overwritten.
-                file.CopyTo(temppath, true);
+                file.CopyTo(destPath, true);
                 // The event fires before the counter is incremented, so a handler reading
                 // FilesCopied sees a count that does not yet include the file just copied.
                 if (this.FileCopied != null) { this.FileCopied(this, EventArgs.Empty); }
@@ -107,8 +107,8 @@ namespace DalbeMex.filesystem
                 {
                     if (!ExcludeFolders.Contains(subdir.Name.ToLower()))
                     {
-                        string temppath = Path.Combine(destDirName, subdir.Name);
-                        copy(subdir.FullName, temppath, copySubDirs);
+                        string destPath = Path.Combine(destDirName, subdir.Name);
+                        copy(subdir.FullName, destPath, copySubDirs);
                     }
                 }
             }

@@ -73,7 +73,7 @@ namespace DalbeMex.filesystem
         public static byte[] readAllBytes(string filename, int retry = 5)
         {
             byte[] result = null;
-            Exception exeption = null;
+            Exception exception = null;
 
             while (retry > 0)
             {
@@ -84,7 +84,7 @@ namespace DalbeMex.filesystem
                 }
                 catch (Exception e)
                 {
-                    exeption = e;
+                    exception = e;
                     System.Threading.Thread.Sleep(100);
                 }
 
@@ -95,7 +95,7 @@ namespace DalbeMex.filesystem
             // reaches the throw.
             if (result == null)
             {
-                throw new Exception("Error reading file: " + filename, exeption);
+                throw new Exception("Error reading file: " + filename, exception);
             }
 
             return result;

@@ -58,7 +58,7 @@ namespace DalbeMex.filesystem
             // determine file patch and create if it is not exists
             basePath = Path.Combine(Path.GetTempPath(), tempFoldername);            
             dllPath = Path.Combine(basePath, Process.GetCurrentProcess().Handle.ToString());
-            var _tempFile = Path.Combine(dllPath, dllName);
+            var tempFile = Path.Combine(dllPath, dllName);
             Directory.CreateDirectory(dllPath);
 
             /* Create a temp file on hard disk */
@@ -71,7 +71,7 @@ namespace DalbeMex.filesystem
             {
                 // A failed write is ignored, so LoadLibrary then loads whatever file already
                 // exists at that path and fails if there is none.
-                File.WriteAllBytes(_tempFile, data);
+                File.WriteAllBytes(tempFile, data);
             }
             catch
             {
@@ -79,7 +79,7 @@ namespace DalbeMex.filesystem
             }
 
             // load library from temp file
-            dllHandle = LoadLibrary(_tempFile);
+            dllHandle = LoadLibrary(tempFile);
 
             // LoadLibrary returns a null handle on failure. SetLastError on the import lets
             // GetLastWin32Error report the Win32 error code, which is printed before returning
@@ -108,7 +108,7 @@ namespace DalbeMex.filesystem
             {
                 if (!FreeLibrary(dllHandle))
                 {
-                    Console.WriteLine(String.Format("Failed to unload library"));
+                    Console.WriteLine("Failed to unload library");
                 }
 
                 dllHandle = IntPtr.Zero;
@@ -117,10 +117,10 @@ namespace DalbeMex.filesystem
             // delete unpacked dll
             if (DeleteOnUnload)
             {
-                var _tempFile = Path.Combine(dllPath, dllName);
+                var tempFile = Path.Combine(dllPath, dllName);
                 try
                 {
-                    File.Delete(_tempFile);
+                    File.Delete(tempFile);
                     Directory.Delete(dllPath);
                 }
                 catch

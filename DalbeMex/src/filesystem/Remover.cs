@@ -22,7 +22,7 @@ namespace DalbeMex.filesystem
         /// </summary>
         public static void deleteFile(string filepath, int retry = 5)
         {
-            Exception exeption = null;
+            Exception exception = null;
 
             while (retry > 0)
             {
@@ -39,7 +39,7 @@ namespace DalbeMex.filesystem
                 }
                 catch (Exception ex)
                 {
-                    exeption = ex;
+                    exception = ex;
                     System.Threading.Thread.Sleep(100);
                 }
 
@@ -48,14 +48,14 @@ namespace DalbeMex.filesystem
 
             if (File.Exists(filepath))
             {
-                throw new Exception("Error deleting file: " + filepath, exeption);
+                throw new Exception("Error deleting file: " + filepath, exception);
             }
         }
 
 
         public static void deleteDirectory(string path, int retry = 5)
         {
-            Exception exeption = null;
+            Exception exception = null;
 
             while (retry > 0)
             {
@@ -83,7 +83,7 @@ namespace DalbeMex.filesystem
                 }
                 catch (Exception ex)
                 {
-                    exeption = ex;
+                    exception = ex;
                     System.Threading.Thread.Sleep(100);
                 }
 
@@ -92,7 +92,7 @@ namespace DalbeMex.filesystem
 
             if (Directory.Exists(path))
             {
-                throw new Exception("Error deleting file: " + path, exeption);
+                throw new Exception("Error deleting file: " + path, exception);
             }
         }
 

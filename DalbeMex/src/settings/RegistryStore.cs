@@ -74,10 +74,10 @@ namespace DalbeMex.settings
             {
                 // regPath plus key names the same place as a subkey of reg, since reg was created
                 // from regPath.
-                using var u = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(regPath + "\\" + key);
+                using var subKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(regPath + "\\" + key);
                 foreach (KeyValuePair<string, string> pair in values)
                 {
-                    u.SetValue(pair.Key, pair.Value);
+                    subKey.SetValue(pair.Key, pair.Value);
                 }
             }
         }
@@ -143,12 +143,12 @@ namespace DalbeMex.settings
         public static Dictionary<string, string> get(string key)
         {
             Dictionary<string, string> ret = new Dictionary<string, string>();
-            using var u = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(regPath + "\\" + key);
-            if (u != null)
+            using var subKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(regPath + "\\" + key);
+            if (subKey != null)
             {
-                foreach (string valueName in u.GetValueNames())
+                foreach (string valueName in subKey.GetValueNames())
                 {
-                    ret.Add(valueName, u.GetValue(valueName, "").ToString());
+                    ret.Add(valueName, subKey.GetValue(valueName, "").ToString());
                 }
             }
             return ret;
@@ -186,10 +186,10 @@ namespace DalbeMex.settings
                 appPath = RegistryPath;
             }
 
-            var a = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(appPath);
-            if (a != null)
+            var appKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(appPath);
+            if (appKey != null)
             {
-                ret = a.GetValue("ApplicationPath", "").ToString();
+                ret = appKey.GetValue("ApplicationPath", "").ToString();
             }
             return ret;
         }
