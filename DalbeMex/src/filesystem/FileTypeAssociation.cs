@@ -29,26 +29,25 @@ namespace DalbeMex.filesystem
         {
             // extension is given without its leading dot, which is added when the extension key
             // name is built.
-            RegistryKey BaseKey = null;
-            BaseKey = Registry.CurrentUser.CreateSubKey(CLASSES_PATH + keyName);
-            BaseKey.SetValue("", applicationName);
+            RegistryKey baseKey = Registry.CurrentUser.CreateSubKey(CLASSES_PATH + keyName);
+            baseKey.SetValue("", applicationName);
 
             if (extensionIcon != null)
             {
-                BaseKey.CreateSubKey("DefaultIcon").SetValue("", "\"" + extensionIcon + "\"");
+                baseKey.CreateSubKey("DefaultIcon").SetValue("", "\"" + extensionIcon + "\"");
             }
 
             // Windows replaces "%1" with the opened file's path; the quotes keep paths with spaces
             // as one argument.
-            BaseKey.CreateSubKey("Shell").CreateSubKey("Open").CreateSubKey("command").SetValue("", "\"" + applicationPath + "\" \"%1\"");
+            baseKey.CreateSubKey("Shell").CreateSubKey("Open").CreateSubKey("command").SetValue("", "\"" + applicationPath + "\" \"%1\"");
 
-            var openmethod = Registry.CurrentUser.CreateSubKey("Software\\Classes\\." + extension);
+            var openmethod = Registry.CurrentUser.CreateSubKey(CLASSES_PATH + "." + extension);
             // The extension key's default value names the program key, and this link makes the
             // extension open with the command above.
             openmethod.SetValue("", keyName);
             openmethod.Close();
 
-            BaseKey.Close();
+            baseKey.Close();
 
             // Notify Window Explore has been changed
             SHChangeNotify(0x08000000, 0, IntPtr.Zero, IntPtr.Zero);
@@ -74,7 +73,7 @@ namespace DalbeMex.filesystem
                 if (appName == applicationName)
                 {
                     baseKey.Close();
-                    baseKey = Registry.CurrentUser.OpenSubKey("Software\\Classes\\." + extension);
+                    baseKey = Registry.CurrentUser.OpenSubKey(CLASSES_PATH + "." + extension);
                     appName = (string)baseKey.GetValue("");
                     // True only when both the program key's name and the extension's link match.
                     if (appName == keyName)
@@ -105,7 +104,7 @@ namespace DalbeMex.filesystem
                 // DeleteSubKeyTree throws when a key is missing, so if the program key is absent
                 // the extension key is not removed and false is returned.
                 Registry.CurrentUser.DeleteSubKeyTree(CLASSES_PATH + keyName);
-                Registry.CurrentUser.DeleteSubKeyTree("Software\\Classes\\." + extension);
+                Registry.CurrentUser.DeleteSubKeyTree(CLASSES_PATH + "." + extension);
 
                 return true;
             }

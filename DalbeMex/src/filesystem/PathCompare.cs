@@ -43,9 +43,9 @@ namespace DalbeMex.filesystem
             // Simple equality first
             if (folderPath1.Length == folderPath2.Length)
                 return string.Equals(folderPath1, folderPath2);
-            else if (folderPath1.Length == folderPath2.Length + 1 && isEndWithAltDirectorySeparatorChar(folderPath1))
+            else if (folderPath1.Length == folderPath2.Length + 1 && isEndWithDirectorySeparatorChar(folderPath1))
                 return folderPath1.Contains(folderPath2);
-            else if (folderPath1.Length + 1 == folderPath2.Length && isEndWithAltDirectorySeparatorChar(folderPath2))
+            else if (folderPath1.Length + 1 == folderPath2.Length && isEndWithDirectorySeparatorChar(folderPath2))
                 return folderPath2.Contains(folderPath1);
 
             return false;
@@ -54,7 +54,7 @@ namespace DalbeMex.filesystem
         /// <summary>
         /// Checks only the final character, against Path.DirectorySeparatorChar.
         /// </summary>
-        private static bool isEndWithAltDirectorySeparatorChar(string path)
+        private static bool isEndWithDirectorySeparatorChar(string path)
         {
             return path[path.Length - 1] == Path.DirectorySeparatorChar;
         }
