@@ -13,7 +13,7 @@ namespace DalroFen
             {
                 System.Reflection.Assembly resource_asm = null;
                 String resourceName = new System.Reflection.AssemblyName(args.Name).Name + ".dll";
-                var resourceNames = (new VALLATECControlManager()).GetType().Assembly.GetManifestResourceNames();
+                var resourceNames = typeof(VALLATECControlManager).Assembly.GetManifestResourceNames();
                 // The first embedded resource whose name ends with the requested simple name plus
                 // ".dll" is loaded. With no match, null is returned so resolution fails as usual.
                 String res = Array.Find(resourceNames, element => element.EndsWith(resourceName));

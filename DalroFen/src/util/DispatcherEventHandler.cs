@@ -68,12 +68,12 @@ namespace DalroFen.util
         {
             get
             {
-                int num = 0;
+                int count = 0;
                 if (valueChange != null)
                 {
-                    num = valueChange.GetInvocationList().Length;
+                    count = valueChange.GetInvocationList().Length;
                 }
-                return num;
+                return count;
             }
         }
 

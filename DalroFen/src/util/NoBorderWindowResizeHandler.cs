@@ -170,13 +170,13 @@ public class NoBorderWindowResizeHandler {
         if (currentCursor == Cursors.Arrow && e.LeftButton == MouseButtonState.Pressed) {
             System.Windows.Point wpfPoint = UITool.realPixelsToWpf(Window.GetWindow(window), window.PointToScreen(Mouse.GetPosition(window)));
             if (wpfPoint != pos) {
-                var t = orgLeft + wpfPoint.X - pos.X;
-                var l = orgTop + wpfPoint.Y - pos.Y;
+                var left = orgLeft + wpfPoint.X - pos.X;
+                var top = orgTop + wpfPoint.Y - pos.Y;
                 // Clamps the window so it cannot go past the left or top edge of the screen.
-                if (t < 0) t = 0;
-                if (l < 0) l = 0;
-                window.Left = t;
-                window.Top = l;
+                if (left < 0) left = 0;
+                if (top < 0) top = 0;
+                window.Left = left;
+                window.Top = top;
 
                 // avoiding to move away the window beyond the workspace (obtained from info about the current screen)
                 var screenSize = System.Windows.Forms.Screen.FromHandle(new WindowInteropHelper(window).Handle).WorkingArea;

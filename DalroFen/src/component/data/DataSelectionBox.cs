@@ -207,11 +207,11 @@ namespace DalroFen.component.data {
             // noevent stops OnSelectionChanged from writing back while the selection follows the
             // provider. ValueChange still fires.
             noevent = true;
-            bool isfind = false;
+            bool found = false;
             for (int i = 0; i < this.Items.Count; i++) {
                 if (((SelectionItem)this.Items[i]).key == value) {
                     this.SelectedIndex = i;
-                    isfind = true;
+                    found = true;
                     break;
                 }
             }
@@ -219,7 +219,7 @@ namespace DalroFen.component.data {
 
             // An unmatched value leaves the current selection as it was and raises UnknownValue.
             // With no subscriber it is ignored.
-            if (!isfind && UnknownValue != null) {
+            if (!found && UnknownValue != null) {
                 UnknownValueEvent eventargs = new UnknownValueEvent();
                 eventargs.Value = value;
                 eventargs.Handeled = false;
